@@ -1,0 +1,19 @@
+namespace NorlaTix.Entities
+{
+    public class Filter
+    {
+        public int BookId { get; set; }
+        public string BookSection { get; set; }
+        public string FieldName { get; set; }
+        public int DocumentId { get; set; }
+        public string FileName { get; set; }
+        public bool ReplaceFile { get; set; } = true;
+        public string LogTableName { get; set; }
+        internal int NumericId { get; set; }
+        internal string StringId { get; set; }
+        public int ProjectId { get; set; }
+        public string FolderOrTable { get; set; }
+        public string Container { get; set; }
+        public bool UseOriginalFileName { get; set; }
+    }
+}

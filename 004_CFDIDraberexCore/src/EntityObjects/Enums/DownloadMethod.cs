@@ -1,0 +1,11 @@
+namespace CFDI.Draberex.Core.EntityObjects.Enums
+{
+    /// <summary>
+    /// WebScraping is zero, so an unset value means scraping.
+    /// </summary>
+    public enum DownloadMethod
+    {
+        WebScraping,
+        WebService
+    }
+}
