@@ -21,7 +21,7 @@ namespace NorlaTix
 
         public void DeleteDocument(Filter filter)
         {
-            var container = string.IsNullOrEmpty(filter.Container)? filter.ProjectId.ToString() : filter.Container.ToString();
+            var container = string.IsNullOrEmpty(filter.Container)? filter.ProjectId.ToString("000") : filter.Container.ToString();
             var fileName = NormalizeFolderName(filter.FolderOrTable) + "/" + (filter.UseOriginalFileName?  filter.FileName : filter.StringId + GetExtension(filter.FileName));
 
             _cloud.DeleteFile(_azureConnectionString, container, fileName);
@@ -29,7 +29,7 @@ namespace NorlaTix
 
         public Document GetDocument(Filter filter)
         {
-            var container = string.IsNullOrEmpty(filter.Container) ? filter.ProjectId.ToString() : filter.Container.ToString();
+            var container = string.IsNullOrEmpty(filter.Container) ? filter.ProjectId.ToString("000") : filter.Container.ToString();
             var fileName =  NormalizeFolderName(filter.FolderOrTable) + "/" + (filter.UseOriginalFileName? filter.FileName :  filter.StringId + GetExtension(filter.FileName));
 
             var data = _cloud.GetFile(new GetFileParams
@@ -55,11 +55,11 @@ namespace NorlaTix
         
         public void SaveDocument(Document document)
         {
-            var container = string.IsNullOrEmpty(document.Container) ? document.ProjectId.ToString() : document.Container.ToString();
+            var container = string.IsNullOrEmpty(document.Container) ? document.ProjectId.ToString("000") : document.Container.ToString();
             CreateContainerIfNotExists(container);
 
             document.StringId = System.Guid.NewGuid().ToString();
-            var fileName = NormalizeFolderName(document.FolderOrTable) + "/" + (document.KeepFileName? document.FileName : document.StringId + GetExtension(document.FileName));
+            var fileName = NormalizeFolderName(document.FolderOrTable) + "/" + (document.KeepFileName || document.UseOriginalFileName? document.FileName : document.StringId + GetExtension(document.FileName));
 
             _cloud.SaveFile(new SaveFileParams
             {
@@ -87,13 +87,17 @@ namespace NorlaTix
 
         public void DownloadFiles(Download download)
         {
-            var container = string.IsNullOrEmpty(download.Container) ? download.ProjectId.ToString() : download.Container.ToString();
-            _cloud.DownloadFiles(_azureConnectionString, container, download.OutFolderPath, download.FileNames);
+            var container = string.IsNullOrEmpty(download.Container) ? download.ProjectId.ToString("000") : download.Container.ToString();
+            foreach (var fileName in download.FileNames)
+            {
+                var blobName = NormalizeFolderName(download.FolderOrTable) + "/" + (download.UseOriginalFileName? fileName : download.StringId + GetExtension(fileName));
+                File.WriteAllBytes(Path.Combine(download.OutFolderPath, fileName), _cloud.GetFile(_azureConnectionString, container, blobName));
+            }
         }
 
         public bool FileExists(Filter filter)
         {
-            var container = string.IsNullOrEmpty(filter.Container) ? filter.ProjectId.ToString() : filter.Container.ToString();
+            var container = string.IsNullOrEmpty(filter.Container) ? filter.ProjectId.ToString("000") : filter.Container.ToString();
             var fileName = NormalizeFolderName(filter.FolderOrTable) + "/" + (filter.UseOriginalFileName? filter.FileName : filter.StringId + GetExtension(filter.FileName));
 
             return _cloud.FileExists(_azureConnectionString, container, fileName);
@@ -101,7 +105,7 @@ namespace NorlaTix
 
         public float GetFileSize(Filter filter)
         {
-            var container = string.IsNullOrEmpty(filter.Container) ? filter.ProjectId.ToString() : filter.Container.ToString();
+            var container = string.IsNullOrEmpty(filter.Container) ? filter.ProjectId.ToString("000") : filter.Container.ToString();
             var fileName = NormalizeFolderName(filter.FolderOrTable) + "/" + (filter.UseOriginalFileName? filter.FileName : filter.StringId + GetExtension(filter.FileName));
 
             var data =  _cloud.GetFile(_azureConnectionString,container, fileName); 

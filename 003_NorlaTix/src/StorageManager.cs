@@ -115,6 +115,10 @@ namespace NorlaTix
             {
                 filter.StringId = internalfilter.StringId;
             }
+            if (internalfilter.UseOriginalFileName)
+            {
+                filter.UseOriginalFileName = true;
+            }
             return filter;
         }
 
@@ -156,7 +160,7 @@ namespace NorlaTix
             {
                 filter.LogTableName = GetLogTableName(filter);
             }
-            if (document.UseOriginalFileName)
+            if (document.UseOriginalFileName || document.KeepFileName)
             {
                 filter.UseOriginalFileName = true;
             }
@@ -218,10 +222,15 @@ namespace NorlaTix
         public void DownloadFiles(Download filter)
         {
             var config = UseDefaultConfiguration? _DefaultConfiguration : _configurationManager.GetConnectionByFilter(filter);    
-            filter = (Download)FillInternalFilterData(filter, config);
-
             var storage = GetStorage(config.Type, config.ConnectionString);
-            storage.DownloadFiles(filter);
+            foreach (var fileName in filter.FileNames)
+            {
+                // Cada archivo tiene su propio registro (NumericId, StringId) en la bitácora
+                var download = new Download { BookId = filter.BookId, BookSection = filter.BookSection, FieldName = filter.FieldName, DocumentId = filter.DocumentId,
+                    ProjectId = filter.ProjectId, Container = filter.Container, FolderOrTable = filter.FolderOrTable, LogTableName = filter.LogTableName,
+                    UseOriginalFileName = filter.UseOriginalFileName, OutFolderPath = filter.OutFolderPath, FileName = fileName, FileNames = new[] { fileName } };
+                storage.DownloadFiles((Download)FillInternalFilterData(download, config));
+            }
         }
 
         string GetLogTableName(Filter filter)

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer;
 using LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer;
 using LORVAVEX.MINETRA.CoreFoundation.eBook.EntityObjects;
-using LORVAVEX.MINETRA.Sagar.Utils.ExtensionMethods;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.Properties;
 
 namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer
@@ -13,14 +12,8 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer
     /// the report up by name, overwrite its definition, save only when ActualizarPorChk is set, and
     /// return the stored Id.
     /// </summary>
-    public class CLS_Reports_BAL
+    public partial class CLS_Reports_BAL
     {
-
-        /// <summary>
-        /// Public so other code can find this report by the same name used to register it. Changing
-        /// the text makes GetReport stop matching the stored record.
-        /// </summary>
-        public const String ResumenMensualCanceladosReportName = "AuditaNET_ResumenMensualCancelados";
 
         /// <summary>
         /// Monthly summary of downloaded receipts. It prompts for year, month, origin and initials,
@@ -497,7 +490,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer
         public int getOrCreateReportIngresosVsEgresos()
         {
             int report_id = 0;
-            string set_formula = "EXEC [DBO].[usp_AUDITANET_GET_COMPRAS_TOTALES] @ANIO = @ANIO";
+            string set_formula = "EXEC [DBO].[usp_AUDITANET_GET_INGRESOS_VS_EGRESOS] @ANIO = @ANIO";
             var report_bo = new CLS_ReportBAL();
             string report_name = "IngresoVsEgresoAnual";
             var report_info = report_bo.GetReport(report_name);

@@ -5,8 +5,6 @@ using LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer;
 using LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer;
 using LORVAVEX.MINETRA.CoreFoundation.eBook.EntityObjects;
 using LORVAVEX.PROCNASA.DataAccess;
-using LORVAVEX.MINETRA.CoreFoundation.eBook.LORVAVEXExceptions;
-using LORVAVEX.MINETRA.CoreFoundation.eBook.Finsat;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.Properties;
 using LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer.DefaultBooks;
 using LORVAVEX.MINETRA.CoreFoundation.eBook.EntityObjects.DefaultBooks;
@@ -18,12 +16,6 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer
 {
     public partial class CLS_Reports_BAL
     {
-        /// <summary>
-        /// Only VerifyDefaultProcedurePaper02 and VerifyTruncateTableSP read this. It must be set
-        /// before calling them. The report-catalog methods never use it.
-        /// </summary>
-        public string ConnectionString { get; set; }
-
         /// <summary>
         /// Creates SP_Aud_PaperComparativo02 or, if it exists, alters it. Table names, the
         /// exclusion type and the company RFC are filled into the stored script first. Running it
@@ -88,12 +80,6 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer
         }
 
         /// <summary>
-        /// This must equal the procedure name inside Resources.usp_TruncateTable. The existence
-        /// check uses this constant, not the script text.
-        /// </summary>
-        public const string TruncateTableSpName = "usp_TruncateTable";
-
-        /// <summary>
         /// Creates or alters usp_TruncateTable from the stored script. No table names are
         /// substituted.
         /// </summary>
@@ -108,8 +94,6 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer
 
             SqlHelper.ExecuteNonQuery(scrTrun, ConnectionString);
         }
-
-        public const string UpdatePaymentIdReportName = "AuditaNet_ActualizarIdPago";
 
         /// <summary>
         /// Shared get-or-create pattern. The report is looked up by name and its fields and prompts

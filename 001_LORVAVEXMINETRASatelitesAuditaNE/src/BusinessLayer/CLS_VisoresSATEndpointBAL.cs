@@ -114,7 +114,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer
         /// Constructor requerido para herencia de la libreria
         /// </summary>
         /// <param name="webBrowser"></param>
-        public CLS_VisoresSATEndpointBAL(System.Windows.Forms.WebBrowser webBrowser) : base(webBrowser) { }
+        public CLS_VisoresSATEndpointBAL(System.Windows.Forms.WebBrowser webBrowser) : base(webBrowser) { VisorJSONCollection = new Dictionary<int, string>(); RegimenesAmpliadoCollection = new Dictionary<int, string>(); }
         #endregion
 
         #region STEPS LOGIC VARS
@@ -971,7 +971,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer
                 CLS_VisoresSATBAL VisoresBAL = new CLS_VisoresSATBAL();
                 // Stores the oldest cut-off date across all rules. A response with no cut-off
                 // falls back to DateTime.MinValue.
-                VisoresBAL.SetVarEnvLastUpdate(Dates.OrderBy(f => f.Value).First() ?? DateTime.MinValue);
+                VisoresBAL.SetVarEnvLastUpdate(Dates.OrderBy(f => f).First() ?? DateTime.MinValue);
                 // The switch in this same event then navigates to the general income viewer.
                 CurrentStep = Steps.VisorFacturasGeneral;
             }

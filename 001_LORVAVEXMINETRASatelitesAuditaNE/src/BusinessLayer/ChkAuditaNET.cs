@@ -11,13 +11,9 @@ using LORVAVEX.MINETRA.CoreFoundation.eBook.EntityObjects.InternalBooks;
 using LORVAVEX.MINETRA.CoreFoundation.eBOOK.BusinessLayer;
 using LORVAVEX.MINETRA.CoreFoundation.eBOOK.BusinessLayer.DefaultBooks;
 using LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer;
-using LORVAVEX.MINETRA.CoreFoundation.eBOOK.EntityObjects;
-using LORVAVEX.MINETRA.CoreFoundation.eBOOK.EntityObjects.InternalBooks;
 using LORVAVEX.MINETRA.CoreFoundation.Estuder.BusinessLayer;
-using LORVAVEX.MINETRA.CoreFoundation.Estuder.BusinessLayer.Security;
 using LORVAVEX.MINETRA.CoreFoundation.Estuder.DataLayer;
 using LORVAVEX.MINETRA.CoreFoundation.Estuder.EntityObjects;
-using LORVAVEX.MINETRA.CoreFoundation.Estuder.EntityObjects.Security;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.Articulo69;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.Articulo69.Digitalizador;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.CalculoDiesel;
@@ -30,7 +26,6 @@ using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.Paper;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.Restricciones;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATWSProcess;
-using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BussinesLayer;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.SATWSProcess;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects;
@@ -45,7 +40,6 @@ using LORVAVEX.MINETRA.Satelites.Guardata.Core.BusinessLayer.Complementos;
 using System.Data;
 using LORVAVEX.PROCNASA.BusinessLayer;
 using LORVAVEX.PROCNASA.DataAccess;
-using LORVAVEX.PROCNASA.Utils;
 using System.Windows.Forms;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.CatalogosCFDI;
 
@@ -55,7 +49,7 @@ using System.Reflection;
 using System.IO;
 using LORVAVEX.MINETRA.Satelites.Guardata.Core.BusinessLayer.Diot;
 using DevExpress.XtraSplashScreen;
-using LORVAVEX.PROCNASA.GLOBAL;
+using static LORVAVEX.PROCNASA.GLOBAL;
 
 namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer
 {
@@ -1116,7 +1110,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer
 
                 #region Operación
                 int idSubMenu2 = objMENU_BAL.CreateMenuItem("0202010011", idConfiguracion, "Operación", "", ChkAuditaNET.m_AssemblyName);
-                int idSubMenu2_1 = objMENU_BAL.CreateMenuItem("202010012", idSubMenu2, "Diaria", "", ChkAuditaNET.m_AssemblyName);
+                int idSubMenu2_1 = objMENU_BAL.CreateMenuItem("0202010012", idSubMenu2, "Diaria", "", ChkAuditaNET.m_AssemblyName);
                 int idSubMenu2_1_1 = objMENU_BAL.CreateMenuItem("0202010013", idSubMenu2_1, "Descarga", "", ChkAuditaNET.m_AssemblyName);
                 objMENU_BAL.CreateMenuOption("0202020014", idSubMenu2_1_1, "Analisis Metadatos vs Descargados", "", "DLL", m_DefaultWinFormsDLL, "&USR &PASS ANDJ", PROCNASA.BusinessLayer.CLS_Image.ConvertImageToByteArray(Properties.Resources.analisis_metados_descargados, System.Drawing.Imaging.ImageFormat.Png), "", ChkAuditaNET.m_AssemblyName);
                 objMENU_BAL.CreateMenuOption("0202020015", idSubMenu2_1_1, "Descarga por navegador SAT", "", "DLL", m_DefaultWinFormsDLL, "&USR &PASS ANAA", PROCNASA.BusinessLayer.CLS_Image.ConvertImageToByteArray(Properties.Resources.descarga_por_navegador, System.Drawing.Imaging.ImageFormat.Png), "", ChkAuditaNET.m_AssemblyName);
@@ -2210,10 +2204,10 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer
             if (reportInfo == null)
             {
                 string strQuery = "SELECT DISTINCT(GM.RFCEMISORSAT) RFCGMAESTRA, MAX(GM.RAZONSOCIALEMISORSAT) RAZONSOCIALEMISORSAT, " +
-                            "MAX(ISNULL(GCOMP.EMISORCALLESAT, '''')) EMISORCALLESAT, MAX(ISNULL(GCOMP.EMISORCOLONIASAT, '''')) EMISORCOLONIASAT, " +
-                            "MAX(ISNULL(GCOMP.EMISORNOEXTERIORSAT, '''')) EMISORNOEXTERIORSAT, MAX(ISNULL(GCOMP.EMISORMUNICIPIOSAT, '''')) EMISORMUNICIPIOSAT, " +
-                            "MAX(ISNULL(GCOMP.RECEPTORCODIGOPOSTALSAT, '''')) RECEPTORCODIGOPOSTALSAT, MAX(ISNULL(GCOMP.EMISORESTADOSAT, '''')) EMISORESTADOSAT, " +
-                            "MAX(ISNULL(GCOMP.EMISORPAISSAT, '''')) EMISORPAISSAT " +
+                            "MAX(ISNULL(GCOMP.EMISORCALLESAT, '')) EMISORCALLESAT, MAX(ISNULL(GCOMP.EMISORCOLONIASAT, '')) EMISORCOLONIASAT, " +
+                            "MAX(ISNULL(GCOMP.EMISORNOEXTERIORSAT, '')) EMISORNOEXTERIORSAT, MAX(ISNULL(GCOMP.EMISORMUNICIPIOSAT, '')) EMISORMUNICIPIOSAT, " +
+                            "MAX(ISNULL(GCOMP.RECEPTORCODIGOPOSTALSAT, '')) RECEPTORCODIGOPOSTALSAT, MAX(ISNULL(GCOMP.EMISORESTADOSAT, '')) EMISORESTADOSAT, " +
+                            "MAX(ISNULL(GCOMP.EMISORPAISSAT, '')) EMISORPAISSAT " +
                             "FROM GMAESTRASAT GM " +
                             "INNER JOIN " + name_gMaestraSAT + " GCOMP ON (GCOMP.IDGMAESTRASAT = GM.NUM_DOC) " +
                             "LEFT JOIN " + name_eSupplier + " ES ON (ES.RFC = GM.RFCEMISORSAT) AND ES.NUM_DOC > 0 " +  /* con este se evita que vuelva a insertar si ya existe*/

@@ -448,13 +448,13 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.Funciones
 				CLS_ProjectVariableBAL variableBal = new CLS_ProjectVariableBAL();
 				CLS_ProjectVariableInfo projectVariable = variableBal.GetProjectVariable("Common", "Common", "ROWS_PER_PAGE");
 				int variableId = 0;
-				// Default used when the variable does not exist. A failed TryParse below sets it
-				// to 0, not 10000.
+				// Default used when the variable does not exist; an existing value is kept
+				// (truncated to an int, as GetVarEnvRowsPerPage reads it).
 				int rowsPerPage = 10000;
 				if (projectVariable != null)
 				{
 					variableId = projectVariable.Id;
-					int.TryParse(projectVariable.NumeroValue.ToString(), out rowsPerPage);
+					rowsPerPage = (int)projectVariable.NumeroValue;
 				}
 				// A negative id is flipped positive before saving, for example -7 becomes 7.
 				if (variableId <= -1)

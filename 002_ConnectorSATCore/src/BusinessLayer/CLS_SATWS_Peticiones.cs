@@ -9,7 +9,7 @@ using Org.BouncyCastle.Crypto;
 using Org.BouncyCastle.Pkcs;
 using Org.BouncyCastle.Security;
 using Org.BouncyCastle.X509;
-using CLS_WebService;
+using static ConnectorSATCore.BusinessLayer.CLS_WebService;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -238,7 +238,7 @@ namespace ConnectorSATCore.BusinessLayer
             // Returns null when there is no response, and the callers turn null into a "no
             // response" error.
             SolicitaDescargaService.RespuestaSolicitudDescMasTercero descMasTercero = (SolicitaDescargaService.RespuestaSolicitudDescMasTercero)null;
-            if (responseLorvavex != null && responseLorvavex.RequestXml != null)
+            if (responseLorvavex != null && responseLorvavex.ResponseXml != null)
             {
                 string valueFromResponse1 = string.Empty;
                 string valueFromResponse2 = string.Empty;
@@ -325,7 +325,7 @@ namespace ConnectorSATCore.BusinessLayer
         private SolicitaDescargaService.RespuestaSolicitudDescMasTercero ConvertToUuidResponseSAT(SOAP.WsResponseInfo responseLorvavex)
         {
             SolicitaDescargaService.RespuestaSolicitudDescMasTercero descMasTercero = (SolicitaDescargaService.RespuestaSolicitudDescMasTercero)null;
-            if (responseLorvavex != null && responseLorvavex.RequestXml != null)
+            if (responseLorvavex != null && responseLorvavex.ResponseXml != null)
             {
                 string valueFromResponse1 = CLS_SATWS_Peticiones.GetValueFromResponse(responseLorvavex.ResponseXml, new string[5]
                 {
@@ -413,7 +413,7 @@ namespace ConnectorSATCore.BusinessLayer
             // Builds the raw HTTP POST and the SOAP text by hand. The SOAPAction header and the
             // body element name must both use the same "Emitidos"/"Recibidos" suffix.
             SOAP.WsRequestInfo wsRequestInfo = new SOAP.WsRequestInfo();
-            string str1 = "https://cfdidescargamasivasolicitud.clouda.sat.gob.mx/SolicitaDescargaService.svc?WSDL";
+            string str1 = CLS_SATWS_Settings.UrlSolicitud;
             // The suffix depends only on whether emitedRequest is null, so a received request must
             // be passed with emitedRequest null.
             string str2 = emitedRequest != null ? "Emitidos" : "Recibidos";
@@ -461,7 +461,7 @@ namespace ConnectorSATCore.BusinessLayer
             // Same layout as BuildRequestPOSTNew, but with the folio operation name in both the
             // SOAPAction header and the body element.
             SOAP.WsRequestInfo wsRequestInfo = new SOAP.WsRequestInfo();
-            string str1 = "https://cfdidescargamasivasolicitud.clouda.sat.gob.mx/SolicitaDescargaService.svc?WSDL";
+            string str1 = CLS_SATWS_Settings.UrlSolicitud;
             wsRequestInfo.SoapAction = "http://DescargaMasivaTerceros.sat.gob.mx/ISolicitaDescargaService/SolicitaDescargaFolio";
             wsRequestInfo.MethodName = "SolicitaDescargaFolio";
             wsRequestInfo.CustomHttpRequest = (HttpWebRequest)WebRequest.Create(str1);
@@ -560,7 +560,7 @@ namespace ConnectorSATCore.BusinessLayer
             // Folio is left out when blank.
             if (!string.IsNullOrWhiteSpace(request.Folio))
                 spWs.AppendLine(string.Format("Folio=\"{0}\"", (object)request.Folio));
-            spWs.AppendLine(string.Format("RfcSolicitante=\"{0}\"", (object)request.RfcSolicitante).Replace("&", "&amp;"));
+            spWs.AppendLine(string.Format("RfcSolicitante=\"{0}\">", (object)request.RfcSolicitante).Replace("&", "&amp;"));
         }
 
         /// <summary>
@@ -1073,7 +1073,7 @@ namespace ConnectorSATCore.BusinessLayer
         {
             VerificaSolicitudDescargaService.RespuestaVerificaSolicitudDescMasTercero descMasTercero = (VerificaSolicitudDescargaService.RespuestaVerificaSolicitudDescMasTercero)null;
             // Returns null when there is no response object.
-            if (responseLorvavex != null && responseLorvavex.RequestXml != null)
+            if (responseLorvavex != null && responseLorvavex.ResponseXml != null)
             {
                 string valueFromResponse1 = CLS_SATWS_Peticiones.GetValueFromResponse(responseLorvavex.ResponseXml, new string[5]
                 {
@@ -1190,7 +1190,7 @@ namespace ConnectorSATCore.BusinessLayer
         private SOAP.WsRequestInfo BuildVerifyPOST(Verifier.VerificaSolicitudDescargaMasivaTercero request, string token)
         {
             SOAP.WsRequestInfo wsRequestInfo = new SOAP.WsRequestInfo();
-            string str1 = "https://cfdidescargamasivasolicitud.clouda.sat.gob.mx/VerificaSolicitudDescargaService.svc?wsdl";
+            string str1 = CLS_SATWS_Settings.UrlVerificacion;
             wsRequestInfo.SoapAction = "http://DescargaMasivaTerceros.sat.gob.mx/IVerificaSolicitudDescargaService/VerificaSolicitudDescarga";
             wsRequestInfo.MethodName = "VerificaSolicitudDescarga";
             wsRequestInfo.CustomHttpRequest = (HttpWebRequest)WebRequest.Create(str1);
@@ -1355,9 +1355,11 @@ namespace ConnectorSATCore.BusinessLayer
                     string str1 = string.Format("{0}.zip", (object)iPaquete.IdPaquete);
                     string str2 = string.Format("{0}\\{1}", (object)path, (object)str1);
 
+                    // Only a "5000" status carries a package; any other status is reported in
+                    // ErrorMssgOutput and no zip is written.
+                    if (responseSat.respuesta.CodEstatus != "5000")
+                        throw new Exception(string.Format("No se pudo obtener el IdPaquete {0}.{3} CodEstatus:{1} {3} Mensaje:{2}| {3}", (object)iPaquete.IdPaquete, responseSat.respuesta.CodEstatus, responseSat.respuesta.Mensaje, (object)Environment.NewLine));
                     FileStream fileStream = File.Create(str2);
-                    // CodEstatus is not checked on this path. The zip is written whatever the
-                    // status, and the status is returned in the result for the caller to inspect.
                     responseSat.Paquete.CopyTo((Stream)fileStream);
                     fileStream.Close();
 
@@ -1392,7 +1394,7 @@ namespace ConnectorSATCore.BusinessLayer
         {
             // The status and message are read from the SOAP Header, and the package from the Body.
             Downloader.RespuestaDescargaMasivaTercerosSalida descargaMasivaTercerosSalida = (Downloader.RespuestaDescargaMasivaTercerosSalida)null;
-            if (responseLorvavex != null && responseLorvavex.RequestXml != null)
+            if (responseLorvavex != null && responseLorvavex.ResponseXml != null)
             {
                 string valueFromResponse = CLS_SATWS_Peticiones.GetValueFromResponse(responseLorvavex.ResponseXml, new string[4]
                 {
@@ -1487,7 +1489,7 @@ namespace ConnectorSATCore.BusinessLayer
         private SOAP.WsRequestInfo BuildDownloadPOST(Downloader.PeticionDescargaMasivaTerceros request, string token)
         {
             SOAP.WsRequestInfo wsRequestInfo = new SOAP.WsRequestInfo();
-            string str1 = "https://cfdidescargamasiva.clouda.sat.gob.mx/DescargaMasivaService.svc?wsdl";
+            string str1 = CLS_SATWS_Settings.UrlDescarga;
             wsRequestInfo.SoapAction = "http://DescargaMasivaTerceros.sat.gob.mx/IDescargaMasivaTercerosService/Descargar";
             wsRequestInfo.MethodName = "Descargar";
             wsRequestInfo.CustomHttpRequest = (HttpWebRequest)WebRequest.Create(str1);
@@ -1848,7 +1850,7 @@ namespace ConnectorSATCore.BusinessLayer
             // with the client certificate set below.
             BasicHttpBinding binding = new BasicHttpBinding(BasicHttpSecurityMode.TransportWithMessageCredential);
             binding.Security.Message.ClientCredentialType = BasicHttpMessageCredentialType.Certificate;
-            EndpointAddress remoteAddress = new EndpointAddress("https://cfdidescargamasivasolicitud.clouda.sat.gob.mx/Autenticacion/Autenticacion.svc");
+            EndpointAddress remoteAddress = new EndpointAddress(CLS_SATWS_Settings.UrlAutenticacion);
 
             AutenticacionClient autenticacion = new AutenticacionClient(binding, remoteAddress);
             // ServicePointManager is process-wide, so this callback applies to every HTTPS

@@ -1,7 +1,7 @@
 using ConnectorSATCore.EntityObjects.Interfaces;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects;
-using LORVAVEX.PROCNASA.GLOBAL;
+using static LORVAVEX.PROCNASA.GLOBAL;
 
 namespace CFDI.Draberex.Core.BusinessLayer
 {

@@ -3,7 +3,7 @@ using ConnectorSATCore.EntityObjects.Interfaces;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects.Utils;
-using LORVAVEX.PROCNASA.GLOBAL;
+using static LORVAVEX.PROCNASA.GLOBAL;
 using System.Threading;
 using System;
 using System.Security;

@@ -219,7 +219,7 @@ namespace ReaderCFDI.Loader
                             case "riesgopuesto":
                                 Nomina.RiesgoPuesto = XmlAtt.Value;
                                 break;
-                            case "salariobasecotapoor":
+                            case "salariobasecotapor":
                                 Nomina.SalarioBaseCotApoor = Convert.ToDecimal(XmlAtt.Value);
                                 break;
                             case "salariodiariointegrado":

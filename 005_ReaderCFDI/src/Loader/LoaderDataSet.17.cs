@@ -522,6 +522,8 @@ namespace ReaderCFDI.Loader
         public DateTime FechaFinal { get; set; }
 
         public bool Emitidos { get; set; }
+
+        public string ConnectionString { get; set; }
         #endregion
 
     }

@@ -391,9 +391,9 @@ namespace ReaderCFDI.Loader
                     }
                 }
 
-                // Foreign-trade goods and their specific descriptions are matched by the parent
-                // foreign-trade row's NUM_DOC in OperacionId and removed from the innermost table
-                // outward.
+                // Foreign-trade goods are matched by the parent foreign-trade row's NUM_DOC in
+                // OperacionId, their specific descriptions by the goods row's NUM_DOC, and they are
+                // removed from the innermost table outward.
                 if (LevelOfRemove >= 8)
                 {
                     DataRow[] result = data.Tables["ComercioExterior"].Select(string.Format("{0} = {1}", "OperacionId", IdgMaestra));
@@ -410,7 +410,7 @@ namespace ReaderCFDI.Loader
                                     {
                                         foreach (DataRow row2 in result2)
                                         {
-                                            DataRow[] result3 = data.Tables["MercanciaDescripcionEspecifica"].Select($"OperacionId = {row["NUM_DOC"].ToString()}");
+                                            DataRow[] result3 = data.Tables["MercanciaDescripcionEspecifica"].Select($"OperacionId = {row2["NUM_DOC"].ToString()}");
                                             if (result3 != null)
                                             {
                                                 if (result3.Length > 0)

@@ -281,9 +281,9 @@ namespace ReaderCFDI.Loader
                                         rowPagosImpuestos.Table.Rows.Add(rowPagosImpuestos);
                                         if (nodesComplementosPagosImpuestos.HasChildNodes)
                                         {
-                                            foreach (XmlNode nodeComplementosPagosRetencion in nodesComplementosPagosImpuestos.ChildNodes)
+                                            foreach (XmlNode nodeComplementosPagosRetencion in ((XmlElement)nodesComplementosPagosImpuestos).GetElementsByTagName(Prefix + "Retencion"))
                                             {
-                                                if (nodesComplementosPagosImpuestos.Name == Prefix + "Retencion")
+                                                if (nodeComplementosPagosRetencion.Name == Prefix + "Retencion")
                                                 {
                                                     int CountComplementosPagosRetencion = data.Tables["ComplementosPagosRetencion"].Rows.Count;
                                                     DataRow rowPagosImpuestosRetencion = data.Tables["ComplementosPagosRetencion"].NewRow();
@@ -330,9 +330,9 @@ namespace ReaderCFDI.Loader
                                         }
                                         if (nodesComplementosPagosImpuestos.HasChildNodes)
                                         {
-                                            foreach (XmlNode nodeComplementosPagosTraslado in nodesComplementosPagosImpuestos.ChildNodes)
+                                            foreach (XmlNode nodeComplementosPagosTraslado in ((XmlElement)nodesComplementosPagosImpuestos).GetElementsByTagName(Prefix + "Traslado"))
                                             {
-                                                if (nodesComplementosPagosImpuestos.Name == Prefix + "Traslado")
+                                                if (nodeComplementosPagosTraslado.Name == Prefix + "Traslado")
                                                 {
                                                     int CountComplementosPagosTraslado = data.Tables["ComplementosPagosTraslado"].Rows.Count;
                                                     DataRow rowPagosImpuestosTraslado = data.Tables["ComplementosPagosTraslado"].NewRow();

@@ -109,7 +109,7 @@ namespace ReaderCFDI.Loader
                 newGMaestra["LugarExpedicion"] = !string.IsNullOrEmpty(comprobante.LugarExpedicion) ? comprobante.LugarExpedicion : "";
                 // The origin is worked out before AgrupacionId because the grouping depends on
                 // both the origin and the document type.
-                string Origen = GetOrigen_33(_Comprobante: comprobante, dataSetXml);
+                string Origen = GetOrigen_33(comprobante, dataSetXml);
                 newGMaestra["Origen"] = Origen;
                 newGMaestra["AgrupacionId"] = GetAgrupacionId(Origen, TipoComprobante);
                 newGMaestra["IsValid"] = true;

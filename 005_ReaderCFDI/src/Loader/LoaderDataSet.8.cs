@@ -669,5 +669,26 @@ namespace ReaderCFDI.Loader
                 throw new Exception(ex.Message);
             }
         }
+
+        /// <summary>
+        /// Estatus de cancelación del comprobante según la metadata del SAT (gMaestraSAT.CanceladoSAT):
+        /// 1 cancelado, 0 vigente o sin registro.
+        /// </summary>
+        private int GetStatus(string uuid, string connectionString)
+        {
+            try
+            {
+                using (IDbConnection cn = new SqlConnection(connectionString))
+                {
+                    int? cancelado = cn.ExecuteScalar<int?>(new CommandDefinition("SELECT TOP 1 CAST(CanceladoSAT AS int) FROM gMaestraSAT WHERE UUIDSAT = @uuid AND NUM_DOC > 0",
+                        new { uuid = uuid?.Trim() ?? string.Empty }, commandTimeout: 900));
+                    return cancelado ?? 0;
+                }
+            }
+            catch (Exception ex)
+            {
+                throw new Exception("GetStatus: " + ex.Message);
+            }
+        }
     }
 }

@@ -227,6 +227,7 @@ namespace ReaderCFDI.Loader
                 {
                     intentos++;
                     mostrarMensaje = intentos == maxIntentos;
+                    msgErrorGeneral = oEx.Message;
                     GC.Collect();
                 }
                 catch (Exception ex)

@@ -201,7 +201,7 @@ namespace ServerZeroCore.BusinessLayer
 
         /// <summary>
         /// Retries only the send file; it does not merge the queue or add a new check. On failure
-        /// the message is tagged "SendStatistics".
+        /// the message is tagged "StatSendErrors".
         /// </summary>
         public void StatSendErrors()
         {
@@ -265,7 +265,7 @@ namespace ServerZeroCore.BusinessLayer
             }
             catch (Exception ex)
             {
-                throw new Exception("SendStatistics: " + ex.Message, ex);
+                throw new Exception("StatSendErrors: " + ex.Message, ex);
             }
         }
 

@@ -7,6 +7,7 @@ using ServerZeroCore.EntityObjects;
 using System.Threading;
 using System.IO;
 using ServerZeroCore.BusinessLayer;
+using ServerZeroCore.DataLayer;
 using LORVAVEX.PROCNASA.BusinessLayer;
 using static LORVAVEX.PROCNASA.BusinessLayer.CLS_ServerZeroClient;
 

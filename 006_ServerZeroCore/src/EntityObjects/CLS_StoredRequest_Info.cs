@@ -2,10 +2,10 @@ namespace ServerZeroCore.EntityObjects
 {
     public class CLS_StoredRequest_Info
     {
-        private LORVAVEX.EVRERA.BusinessLayer.CLS_ServerZeroClient.Request m_request;
+        private LORVAVEX.PROCNASA.BusinessLayer.CLS_ServerZeroClient.Request m_request;
 
         public string requestId { get; set; }
-        public LORVAVEX.EVRERA.BusinessLayer.CLS_ServerZeroClient.Request request
+        public LORVAVEX.PROCNASA.BusinessLayer.CLS_ServerZeroClient.Request request
         {
             get { return m_request; }
             // Assigning a request overwrites requestId with its Id, keeping the two in step.
@@ -15,6 +15,6 @@ namespace ServerZeroCore.EntityObjects
                 m_request = value;
             }
         }
-        public LORVAVEX.EVRERA.BusinessLayer.CLS_ServerZeroClient.Response response { get; set; }
+        public LORVAVEX.PROCNASA.BusinessLayer.CLS_ServerZeroClient.Response response { get; set; }
     }
 }

@@ -37,7 +37,7 @@ namespace ServerZeroCore.EntityObjects
             public const string Priority = "Priority";
             public const string TimeOut = "TimeOut";
             public const string KillOnTimeOut = "KillOnTimeOut";
-            public const string RemoteExecution = "KillOnTimeOut";
+            public const string RemoteExecution = "RemoteExecution";
 
             public const string URL = "URL";
 

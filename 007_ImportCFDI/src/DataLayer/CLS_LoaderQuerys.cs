@@ -498,8 +498,9 @@ namespace ImportCFDI.DataLayer
         /// <param name="dt">Datatable con la estructura de la tabla</param>
         /// <param name="DestinationTable">Tabla en donde se realizará la inserción</param>
         /// <param name="sqlConnection">Cadena de conexion en donde se realizará la inserción</param>
+        /// <param name="transaction">Transacción abierta en esa conexión (opcional)</param>
         /// <returns>String vacío o con error</returns>
-        public string InsertTable(DataTable dt, string DestinationTable, SqlConnection sqlConnection)
+        public string InsertTable(DataTable dt, string DestinationTable, SqlConnection sqlConnection, SqlTransaction transaction = null)
         {
             if (dt == null)
             {
@@ -510,8 +511,9 @@ namespace ImportCFDI.DataLayer
                 return string.Empty;
             }
             // The connection must already be open. It is not closed here, so it stays usable for
-            // the caller's next step.
-            using (SqlBulkCopy sqlBulkCopy = new SqlBulkCopy(sqlConnection))
+            // the caller's next step. With a transaction the copy runs inside it, and the NUM_DOC
+            // values of the DataTable are kept (KeepIdentity).
+            using (SqlBulkCopy sqlBulkCopy = new SqlBulkCopy(sqlConnection, SqlBulkCopyOptions.KeepIdentity, transaction))
             {
                 try
                 {

@@ -196,7 +196,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATWSProcess
         private static SolicitaDescargaService.RespuestaSolicitudDescMasTercero ConvertToResponseSAT(SOAP.WsResponseInfo responseLorvavex)
         {
             SolicitaDescargaService.RespuestaSolicitudDescMasTercero res = null;
-            if (responseLorvavex != null && responseLorvavex.RequestXml != null)
+            if (responseLorvavex != null && responseLorvavex.ResponseXml != null)
             {
                 // All three values are attributes of SolicitaDescargaResult, so they share the
                 // same path apart from the last name.
@@ -336,9 +336,9 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATWSProcess
             spWs.AppendLine(String.Format(@"<SignatureMethod Algorithm=""http://www.w3.org/2000/09/xmldsig#rsa-sha1""/>"));
             spWs.AppendLine(String.Format(@"<Reference URI="""">"));
             spWs.AppendLine(String.Format(@"<Transforms>"));
-            spWs.AppendLine(String.Format(@"Transform Algorithm=""http://www.w3.org/2000/09/xmldsig#envelopedsignature""/"));
+            spWs.AppendLine(String.Format(@"<Transform Algorithm=""http://www.w3.org/2000/09/xmldsig#envelopedsignature""/>"));
             spWs.AppendLine(String.Format(@"</Transforms>"));
-            spWs.AppendLine(String.Format(@"DigestMethod Algorithm=""http://www.w3.org/2000/09/xmldsig#sha1""/>"));
+            spWs.AppendLine(String.Format(@"<DigestMethod Algorithm=""http://www.w3.org/2000/09/xmldsig#sha1""/>"));
             spWs.AppendLine(String.Format(@"<DigestValue>{0}</DigestValue>", Digest));
             spWs.AppendLine(String.Format(@"</Reference>"));
             spWs.AppendLine(String.Format(@"</SignedInfo>"));//- Fin SignedInfo

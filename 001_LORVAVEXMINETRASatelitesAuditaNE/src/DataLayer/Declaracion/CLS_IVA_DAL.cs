@@ -8,24 +8,12 @@ using System.Threading.Tasks;
 using System.Xml.Linq;
 using LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer.InternalBooks;
 using LORVAVEX.MINETRA.CoreFoundation.eBook.EntityObjects.InternalBooks;
-using LORVAVEX.MINETRA.CoreFoundation.Internal;
-using LORVAVEX.MINETRA.CoreFoundation.Internal.Processor;
-using LORVAVEX.MINETRA.CoreFoundation.Internal.Security;
-using LORVAVEX.MINETRA.CoreFoundation.Internal.XMLFactory;
-using LORVAVEX.MINETRA.CoreFoundation.Procnasa;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BackgroundTask2;
 using LORVAVEX.PROCNASA;
-using LORVAVEX.PROCNASA.Internal.Data.Resource;
 using System.Text;
 using System.Xml;
 using System.Text.RegularExpressions;
 using System.IO;
-using LORVAVEX.PROCNASA.Internal.Environment.Tools;
-using LORVAVEX.PROCNASA.Internal.XMLBase.Resource;
-using LORVAVEX.MINETRA.Satelites.Global.EntityObjects;
-using LORVAVEX.INTERFACE.Binding;
-using LORVAVEX.PROCNASA.Internal.Environment.Printing;
-using CFDlib.Typed;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer;
 using Org.BouncyCastle.Bcpg;
 
@@ -713,12 +701,15 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.Declaracion
                             {
                                 // The target path is chosen from the same origin/type pairs used
                                 // to create the folders above, so the directory already exists
-                                // when the file is opened.
+                                // when the file is opened. A row of any other origin/type has no
+                                // folder and is skipped, rather than overwriting the previous file.
+                                currentFilePathXML = null;
                                 if (int.Parse(item["CFDI_ORIGEN"].ToString()) == 1 && int.Parse(item["CFDI_TIPO"].ToString()) == 1) { currentSplash = string.Format("Guardando XML A cargo | Ingreso | {0}", item["UUID"]); currentFilePathXML = Path.Combine(subfolderAcargoIngreso, item["ANIO"].ToString(), item["MES_ID"].ToString(), string.Format("{0}.xml", item["UUID"])); }
                                 if (int.Parse(item["CFDI_ORIGEN"].ToString()) == 1 && int.Parse(item["CFDI_TIPO"].ToString()) == 2) { currentSplash = string.Format("Guardando XML A cargo | Pago | {0}", item["UUID"]); currentFilePathXML = Path.Combine(subfolderAcargoPago, item["ANIO"].ToString(), item["MES_ID"].ToString(), string.Format("{0}.xml", item["UUID"])); }
                                 if (int.Parse(item["CFDI_ORIGEN"].ToString()) == 2 && int.Parse(item["CFDI_TIPO"].ToString()) == 1) { currentSplash = string.Format("Guardando XML Acreditable | Ingreso | {0}", item["UUID"]); currentFilePathXML = Path.Combine(subfolderAcreIngreso, item["ANIO"].ToString(), item["MES_ID"].ToString(), string.Format("{0}.xml", item["UUID"])); }
                                 if (int.Parse(item["CFDI_ORIGEN"].ToString()) == 2 && int.Parse(item["CFDI_TIPO"].ToString()) == 2) { currentSplash = string.Format("Guardando XML Acreditable | Pago | {0}", item["UUID"]); currentFilePathXML = Path.Combine(subfolderAcrePago, item["ANIO"].ToString(), item["MES_ID"].ToString(), string.Format("{0}.xml", item["UUID"])); }
 
+                                if (currentFilePathXML == null) continue;
                                 if (Callback != null) Callback.FireEvent(new CLS_BackgroundResponseInfo() { StepCustom = "LOADING", MssgDet = currentSplash, MssgGral = "Por favor espere..." });
 
                                 //Generar archivo XML

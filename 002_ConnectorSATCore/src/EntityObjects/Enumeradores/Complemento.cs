@@ -56,6 +56,10 @@ namespace ConnectorSATCore.EntityObjects.Enumeradores
         premios,
         retencionpago1,
         sectorfinanciero,
-        serviciosplataformastecnologicas10
+        serviciosplataformastecnologicas10,
+        /// <summary>
+        /// Sin filtro de complemento: el mismo valor que Todos (0), que no se envía en la solicitud.
+        /// </summary>
+        None = Todos
     }
 }

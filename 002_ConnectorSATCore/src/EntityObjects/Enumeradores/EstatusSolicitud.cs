@@ -50,6 +50,15 @@ namespace ConnectorSATCore.EntityObjects.Enumeradores
         aFinalizar,
         Reintento,
         NoEncontrada,
-        ErrorInterno
+        ErrorInterno,
+        /// <summary>
+        /// Firma de la solicitud rechazada. El SAT no tiene un EstadoSolicitud para este caso, así
+        /// que toma el siguiente valor libre (42).
+        /// </summary>
+        BadSignature,
+        /// <summary>
+        /// Solicitud lista para descargar: es el EstadoSolicitud 3 del SAT, el mismo valor que Terminada.
+        /// </summary>
+        Ready = Terminada
     }
 }

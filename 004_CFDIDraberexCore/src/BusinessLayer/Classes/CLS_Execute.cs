@@ -74,6 +74,10 @@ namespace CFDI.Draberex.Core.BusinessLayer.Classes
 
                 #endregion
 
+                // A finished option answers with a filled success Response (code "0", OK true),
+                // so the host records the run as successful.
+                ResponseSZ = GetResponseFromString(string.Format("{0}|{1}|{2}|||||||", "0", true, string.Format("La opción [{0}] se ejecutó correctamente", OptionKey)));
+
                 return ResponseSZ;
             }
             catch (Exception ex)

@@ -200,7 +200,7 @@ namespace CFDI.Draberex.Core.BusinessLayer.SATWSProcess
                         {
                             if (!String.IsNullOrWhiteSpace(_result.Rows[0]["ERRORMESSAGE"].ToString()))
                             {
-                                Funciones.Log($"SP_BulkInsertToTables: {_result.Rows[0]["ERRORMESSAGE"]}", $"DescargarMetadatos_{ProjectId}");
+                                Global.Funciones.Log($"SP_BulkInsertToTables: {_result.Rows[0]["ERRORMESSAGE"]}", $"DescargarMetadatos_{ProjectId}");
                             }
                         }
 
@@ -220,7 +220,7 @@ namespace CFDI.Draberex.Core.BusinessLayer.SATWSProcess
             }
             catch (Exception ex)
             {
-                Funciones.Log($"ERROR: {ex.Message}", $"DescargarMetadatos_{ProjectId}");
+                Global.Funciones.Log($"ERROR: {ex.Message}", $"DescargarMetadatos_{ProjectId}");
                 // The lock is still released by the finally block, and chunks merged before the
                 // failure stay in the database.
                 throw new Exception($"ImportMetadata: {ex.Message}");
@@ -499,7 +499,7 @@ namespace CFDI.Draberex.Core.BusinessLayer.SATWSProcess
 
         public DataTable GetUUIDSatAndCanceledSatCFDI(InvoiceType invoice, string rfc, DataTable MetadataCanceledWS)
         {
-            if (invoice == InvoiceType.Emitidas)
+            if (invoice == InvoiceType.Emited)
             {
                 return MetadatosSATDAL.GetUUIDSatAndCanceledSatCFDIEmited(rfc, MetadataCanceledWS);
             }
@@ -511,7 +511,7 @@ namespace CFDI.Draberex.Core.BusinessLayer.SATWSProcess
 
         public DataTable GetUUIDAndStatusMetadata(InvoiceType invoice, DateTime initialDate, DateTime finalDate, string rfc, DataTable MetadataCanceled)
         {
-            if (invoice == InvoiceType.Emitidas)
+            if (invoice == InvoiceType.Emited)
             {
                 return MetadatosSATDAL.GetUUIDAndStatusMetadataEmited(initialDate, finalDate, rfc, MetadataCanceled);
             }
@@ -608,7 +608,7 @@ namespace CFDI.Draberex.Core.BusinessLayer.SATWSProcess
 
         public List<string> GetCanceledOnDb(DateTime startDate, DateTime endDate, InvoiceType invoiceType, string companyRfc)
         {
-            if (invoiceType == InvoiceType.Emitidas)
+            if (invoiceType == InvoiceType.Emited)
             {
                 return MetadatosSATDAL.GetCanceledEmitedOnDb(startDate, endDate, companyRfc);
             }

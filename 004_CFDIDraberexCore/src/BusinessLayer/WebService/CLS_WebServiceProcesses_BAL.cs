@@ -116,8 +116,8 @@ namespace CFDI.Draberex.Core.BusinessLayer.WebService
                 {
                     try
                     {
-                        // Any type other than Emited is treated as Received.
-                        CLS_Request_Info request = new CLS_Request_Info { RFCSolicitante = companyRfc, UUID = missingUuid.UUID, InvoiceType = missingUuid.Type == InvoiceType.Emited ? InvoiceType.Emited : InvoiceType.Received };
+                        // Any type other than Issued is treated as Received.
+                        CLS_Request_Info request = new CLS_Request_Info { RFCSolicitante = companyRfc, UUID = missingUuid.UUID, InvoiceType = missingUuid.Type == CLS_MissingInvoice_Info.InvoiceType.Issued ? InvoiceType.Emited : InvoiceType.Received };
                         lock (satRequests)
                         {
                             // Parallel.ForEach runs bodies concurrently and List is not
@@ -161,7 +161,7 @@ namespace CFDI.Draberex.Core.BusinessLayer.WebService
                         // A failure on one UUID is logged and the other UUIDs go on. This path
                         // does not set TimeOut.
                         ProcessLogBAL.PushLog(guid, $"Descargando UUID ({missingUuid.UUID})", false, ex.Message, "", eLogType.Error, eLogLevel.Support, true);
-                        Funciones.Log($"{missingUuid.UUID}: {ex.Message}", nameof(ProcessUUIDsByWebService));
+                        Global.Funciones.Log($"{missingUuid.UUID}: {ex.Message}", nameof(ProcessUUIDsByWebService));
                     }
                 });
 
@@ -207,7 +207,7 @@ namespace CFDI.Draberex.Core.BusinessLayer.WebService
             }
             catch (Exception ex)
             {
-                Funciones.Log($"{nameof(ProcessUUIDsByWebService)}: {ex.Message}", nameof(ProcessUUIDsByWebService));
+                Global.Funciones.Log($"{nameof(ProcessUUIDsByWebService)}: {ex.Message}", nameof(ProcessUUIDsByWebService));
                 throw new Exception($"{nameof(ProcessUUIDsByWebService)}: {ex.Message}", ex);
             }
             finally
@@ -224,7 +224,7 @@ namespace CFDI.Draberex.Core.BusinessLayer.WebService
                 }
                 catch (Exception ex)
                 {
-                    Funciones.Log($"{nameof(ProcessUUIDsByWebService)}: {ex.Message}", nameof(ProcessUUIDsByWebService));
+                    Global.Funciones.Log($"{nameof(ProcessUUIDsByWebService)}: {ex.Message}", nameof(ProcessUUIDsByWebService));
                 }
             }
         }
@@ -396,17 +396,30 @@ namespace CFDI.Draberex.Core.BusinessLayer.WebService
 
             var downloadedFile = new FileInfo(download.RutaZip);
             if (downloadedFile == null || downloadedFile.Length <= 0)
+            {
                 package.Message = "El paquete no tiene ningun contenido o tamaño valido, intente descargarlo nuevamente.";
+                download.Mensaje = package.Message;
+                return download;
+            }
 
             int totalEntries = 0;
-            // The entry count is read by opening the zip.
-            using (ZipFile file = new ZipFile(download.RutaZip))
+            // The entry count is read by opening the zip; a zip that cannot be read counts as
+            // having no entries.
+            try
             {
-                totalEntries = file.Entries.Count;
-                file.Dispose();
+                using (ZipFile file = ZipFile.Read(download.RutaZip))
+                {
+                    totalEntries = file.Entries.Count;
+                    file.Dispose();
+                }
             }
+            catch (Exception) { }
             if (totalEntries == 0)
+            {
                 package.Message = "Paquete dañado o corrupto, intente descargarlo nuevamente.";
+                download.Mensaje = package.Message;
+                return download;
+            }
 
             package.Downloaded = true;
             package.Message = "Paquete descargado correctamente";
@@ -472,8 +485,8 @@ namespace CFDI.Draberex.Core.BusinessLayer.WebService
                 TipoFecha = "Fecha de Facturación",
                 FolderErrorsDefault = errorFolder,
                 SolicitudId = 0,
-                FechaInicial = startDate != DateTime.MinValue ? Funciones.GetFlatStartDate(startDate) : DateTime.MinValue,
-                FechaFinal = endDate != DateTime.MinValue ? Funciones.GetFlatEndDate(endDate) : DateTime.MinValue,
+                FechaInicial = startDate != DateTime.MinValue ? Global.Funciones.GetFlatStartDate(startDate) : DateTime.MinValue,
+                FechaFinal = endDate != DateTime.MinValue ? Global.Funciones.GetFlatEndDate(endDate) : DateTime.MinValue,
                 Emitidos = emited
             };
             return importCfdi.ImportCFDI(outputFolder, settings);

@@ -876,10 +876,10 @@ namespace CFDI.Draberex.Core.DataLayer.SATWSProcess
                 sql.AppendLine("");
                 sql.AppendLine("SELECT M.UUID INTO #METADATA FROM " + this.HeaderTableName + " M");
                 sql.AppendLine(String.Format("WHERE M.{0} BETWEEN '{1:yyyy-MM-dd HH:mm:ss}' AND '{2:yyyy-MM-dd HH:mm:ss}'", "FechaEmision", StartDate, EndDate));
-                sql.AppendLine("AND M.RFCEmisor = '" + EscapeSqlValue(CompanyRFC) + "'");
+                sql.AppendLine("AND M.RFCEmisor = '" + EscapeSqlValue(CompanyRFC) + "' AND M.NUM_DOC > 0");
                 sql.AppendLine("");
                 // The master side keeps only live rows with 36-character UUIDs. The metadata side
-                // has no such filter, so logically deleted metadata can still show up as missing.
+                // keeps only live rows too, so logically deleted metadata is not reported missing.
                 sql.AppendLine(string.Format("SELECT G.UUIDSAT INTO #MASTERSAT FROM gMaestraSAT G WHERE G.FECHAFACTURACIONSAT BETWEEN '{0:yyyy-MM-dd HH:mm:ss}' AND '{1:yyyy-MM-dd HH:mm:ss}'", StartDate, EndDate));
                 sql.AppendLine("AND G.NUM_DOC > 0 AND LEN(G.UUIDSAT) = 36 AND G.RFCEMISORSAT = '" + EscapeSqlValue(CompanyRFC) + "'");
                 sql.AppendLine("");
@@ -947,7 +947,7 @@ namespace CFDI.Draberex.Core.DataLayer.SATWSProcess
                 sql.AppendLine("");
                 sql.AppendLine("SELECT M.UUID INTO #METADATA FROM " + this.HeaderTableName + " M");
                 sql.AppendLine(String.Format("WHERE M.{0} BETWEEN '{1:yyyy-MM-dd HH:mm:ss}' AND '{2:yyyy-MM-dd HH:mm:ss}'", "FechaEmision", StartDate, EndDate));
-                sql.AppendLine("AND M.RfcReceptor = '" + EscapeSqlValue(CompanyRFC) + "' AND M.RFCEmisor <> '" + EscapeSqlValue(CompanyRFC) + "'");
+                sql.AppendLine("AND M.RfcReceptor = '" + EscapeSqlValue(CompanyRFC) + "' AND M.RFCEmisor <> '" + EscapeSqlValue(CompanyRFC) + "' AND M.NUM_DOC > 0");
                 sql.AppendLine("");
                 sql.AppendLine(string.Format("SELECT G.UUIDSAT INTO #MASTERSAT FROM gMaestraSAT G WHERE G.FECHAFACTURACIONSAT BETWEEN '{0:yyyy-MM-dd HH:mm:ss}' AND '{1:yyyy-MM-dd HH:mm:ss}'", StartDate, EndDate));
                 sql.AppendLine("AND G.NUM_DOC > 0 AND LEN(G.UUIDSAT) = 36 AND G.RFCRECEPTORSAT = '" + EscapeSqlValue(CompanyRFC) + "' AND G.RFCEMISORSAT <> '" + EscapeSqlValue(CompanyRFC) + "'");

@@ -23,5 +23,15 @@ namespace CFDI.Draberex.Core.EntityObjects.Configuration
     public string ProgramName { get; set; }
 
     public string ClientName { get; set; }
+
+    /// <summary>
+    /// Address of the SAT invoice portal used by web scraping.
+    /// </summary>
+    public string SatPortalUrl { get; set; }
+
+    /// <summary>
+    /// Address of the SAT sign-in page with the e-signature (FIEL).
+    /// </summary>
+    public string SatLoginUrl { get; set; }
   }
 }

@@ -153,8 +153,8 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.Complementos.D
                                 if (dtDivisasInsert != null && dtDivisasInsert.Rows.Count > 0)
                                 {
                                     // The batch is written through a fresh instance rather than
-                                    // this one's DivisasDAL.
-                                    CLS_Divisas_BAL Divisas_BAL = new CLS_Divisas_BAL();
+                                    // this one's DivisasDAL, on this instance's connection.
+                                    CLS_Divisas_BAL Divisas_BAL = new CLS_Divisas_BAL { ConnectionString = ConnectionString };
 
                                     Divisas_BAL.Insert(dtDivisasInsert);
 
@@ -200,7 +200,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.Complementos.D
                             DataTable dtDivisasInsert = data.Tables["Divisas"];
                             if (dtDivisasInsert != null && dtDivisasInsert.Rows.Count > 0)
                             {
-                                CLS_Divisas_BAL Divisas_BAL = new CLS_Divisas_BAL();
+                                CLS_Divisas_BAL Divisas_BAL = new CLS_Divisas_BAL { ConnectionString = ConnectionString };
 
                                 Divisas_BAL.Insert(dtDivisasInsert);
 

@@ -3,7 +3,6 @@ using LORVAVEX.MINETRA.Satelites.Guardata.Core.BusinessLayer;
 using LORVAVEX.MINETRA.CoreFoundation.eBook.EntityObjects;
 using LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer;
 using LORVAVEX.MINETRA.Satelites.Guardata.Core;
-using LORVAVEX.MINETRA.Satelites.Guardata.Core.BusinessLayer.ImpLocal;
 namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.Complementos.ImpLocal
 {
     /// <summary>

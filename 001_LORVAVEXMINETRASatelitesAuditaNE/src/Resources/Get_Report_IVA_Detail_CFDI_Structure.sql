@@ -1,0 +1,3 @@
+--Version: !v1.0.0
+-- Columnas del detalle de IVA por comprobante (estructura de la ventana xANR170010).
+SELECT COLUMN_NAME, DATA_TYPE FROM INFORMATION_SCHEMA.COLUMNS WHERE TABLE_NAME = 'IVA_CALCULO_CFDI' ORDER BY ORDINAL_POSITION

@@ -1,0 +1,4 @@
+--Version: !v1.0.0
+-- IVA guardado por el cálculo maestro de un mes, por tasa: a cargo y acreditable en una fila.
+SELECT TASA, SUM(CASE WHEN TIPO_IVA = 'A CARGO' THEN IVA ELSE 0 END) IVA_A_CARGO, SUM(CASE WHEN TIPO_IVA = 'ACREDITABLE' THEN IVA ELSE 0 END) IVA_ACREDITABLE
+FROM IVA_CALCULO_CFDI WHERE ANIO = @ANIO AND MES = @MES GROUP BY TASA

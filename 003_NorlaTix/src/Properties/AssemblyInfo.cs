@@ -1,0 +1,4 @@
+using System.Runtime.CompilerServices;
+
+[assembly: InternalsVisibleTo("Enterprise.Tests")]
+[assembly: InternalsVisibleTo("Examples")]
