@@ -26,7 +26,7 @@ namespace ServerZero
                     e.Cancel = true;
                     Stopped.Set();
                 };
-                StopOnSigterm(Stopped);
+                StopOnSignals(Stopped);
 
                 Monitor.Start();
                 Funciones.Log("ServerZero iniciado", EventLogEntryType.Information, 0);
@@ -56,17 +56,20 @@ namespace ServerZero
         }
 
         /// <summary>
-        /// Under Mono, SIGTERM is caught with Mono.Posix from the GAC (loaded by name, since the
-        /// reference assemblies do not hold it); elsewhere only Ctrl+C stops the program.
+        /// Under Mono, SIGTERM and SIGINT are caught with Mono.Posix from the GAC (loaded by name,
+        /// since the reference assemblies do not hold it; Mono raises CancelKeyPress only on a
+        /// terminal); elsewhere Ctrl+C stops the program.
         /// </summary>
-        private static void StopOnSigterm(EventWaitHandle Stopped)
+        private static void StopOnSignals(EventWaitHandle Stopped)
         {
             try
             {
                 Assembly MonoPosix = Assembly.Load("Mono.Posix, Version=4.0.0.0, Culture=neutral, PublicKeyToken=0738eb9f132ed756");
                 Type UnixSignal = MonoPosix.GetType("Mono.Unix.UnixSignal", true);
-                Array Signals = Array.CreateInstance(UnixSignal, 1);
-                Signals.SetValue(Activator.CreateInstance(UnixSignal, Enum.Parse(MonoPosix.GetType("Mono.Unix.Native.Signum", true), "SIGTERM")), 0);
+                Type Signum = MonoPosix.GetType("Mono.Unix.Native.Signum", true);
+                Array Signals = Array.CreateInstance(UnixSignal, 2);
+                Signals.SetValue(Activator.CreateInstance(UnixSignal, Enum.Parse(Signum, "SIGTERM")), 0);
+                Signals.SetValue(Activator.CreateInstance(UnixSignal, Enum.Parse(Signum, "SIGINT")), 1);
                 MethodInfo WaitAny = UnixSignal.GetMethod("WaitAny", new Type[] { Signals.GetType() });
                 new Thread(() =>
                 {

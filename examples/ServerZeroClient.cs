@@ -12,7 +12,7 @@ namespace Examples
     {
         public static void Run(string[] args)
         {
-            CLS_ServerZeroClient Client = new CLS_ServerZeroClient(Guid.NewGuid().ToString(), "Ejemplo")
+            CLS_ServerZeroClient Client = new CLS_ServerZeroClient("0e5a7c1d-4b2f-4f7e-9d3a-6c8b1e2f3a4d", "Ejemplo")
             {
                 HostName = args.Length > 0 ? args[0] : "127.0.0.1",
                 Port = args.Length > 1 ? int.Parse(args[1]) : 3578

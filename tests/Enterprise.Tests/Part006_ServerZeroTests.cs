@@ -76,7 +76,7 @@ namespace Enterprise.Tests
             CLS_Monitor_BAL Monitor = StartMonitor(Port);
             try
             {
-                CLS_ServerZeroClient Client = new CLS_ServerZeroClient(Guid.NewGuid().ToString(), "Part006") { HostName = "127.0.0.1", Port = Port };
+                CLS_ServerZeroClient Client = new CLS_ServerZeroClient("5b1f0d2e-8c3a-4e6b-a7d9-2f4c6e8a0b1d", "Part006") { HostName = "127.0.0.1", Port = Port };
                 Client.Connect();
                 Response Echo = Client.SendRequest(new Request { ResquestType = eRequestType.ECHO });
                 Response Perform = Client.SendRequest(new Request { ResquestType = eRequestType.PERFORM_TASK, Data = ScheduledTaskKey });
@@ -177,6 +177,7 @@ namespace Enterprise.Tests
             }
 
             Assert.Equal(Expected, ExecutionBal.IsTimeToExecuteTask(Task, DateTime.Parse(Now)).IsTimeToExecute);
+            Directory.Delete(Path, true);
         }
     }
 }

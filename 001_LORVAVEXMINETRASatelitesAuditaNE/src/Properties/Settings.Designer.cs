@@ -241,5 +241,41 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.Properties {
                 return ((string)(this["AuditaNETCore_v1_3_0_13_RequestService_Service"]));
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://cfdidescargamasivasolicitud.clouda.sat.gob.mx/Autenticacion/Autenticacion.svc")]
+        public string SATUrlAutenticacion {
+            get {
+                return ((string)(this["SATUrlAutenticacion"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://cfdidescargamasivasolicitud.clouda.sat.gob.mx/SolicitaDescargaService.svc?WSDL")]
+        public string SATUrlSolicitud {
+            get {
+                return ((string)(this["SATUrlSolicitud"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://cfdidescargamasivasolicitud.clouda.sat.gob.mx/VerificaSolicitudDescargaService.svc")]
+        public string SATUrlVerificacion {
+            get {
+                return ((string)(this["SATUrlVerificacion"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://cfdidescargamasiva.clouda.sat.gob.mx/DescargaMasivaService.svc")]
+        public string SATUrlDescarga {
+            get {
+                return ((string)(this["SATUrlDescarga"]));
+            }
+        }
     }
 }

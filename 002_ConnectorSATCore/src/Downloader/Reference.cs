@@ -447,6 +447,10 @@ namespace ConnectorSATCore.Downloader {
         public DescargaMasivaTercerosServiceClient() {
         }
         
+        public DescargaMasivaTercerosServiceClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : 
+                base(binding, remoteAddress) {
+        }
+        
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
         ConnectorSATCore.Downloader.RespuestaDescargaMasivaTercerosSalida ConnectorSATCore.Downloader.IDescargaMasivaTercerosService.Descargar(ConnectorSATCore.Downloader.PeticionDescargaMasivaTercerosEntrada request) {
             return base.Channel.Descargar(request);

@@ -571,6 +571,10 @@ namespace ConnectorSATCore.VerificaSolicitudDescargaService {
         public VerificaSolicitudDescargaServiceClient() {
         }
         
+        public VerificaSolicitudDescargaServiceClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : 
+                base(binding, remoteAddress) {
+        }
+        
         public ConnectorSATCore.VerificaSolicitudDescargaService.RespuestaVerificaSolicitudDescMasTercero VerificaSolicitudDescarga(ConnectorSATCore.VerificaSolicitudDescargaService.VerificaSolicitudDescargaMasivaTercero solicitud) {
             return base.Channel.VerificaSolicitudDescarga(solicitud);
         }

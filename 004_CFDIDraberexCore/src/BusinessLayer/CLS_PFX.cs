@@ -2,7 +2,6 @@ using ConnectorSATCore.EntityObjects;
 using ConnectorSATCore.EntityObjects.Interfaces;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects;
-using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects.Utils;
 using static LORVAVEX.PROCNASA.GLOBAL;
 using System.Threading;
 using System;

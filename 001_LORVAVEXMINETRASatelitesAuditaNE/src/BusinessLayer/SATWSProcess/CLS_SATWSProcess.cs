@@ -11,17 +11,16 @@ using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography.X509Certificates;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.AUDITANETProcess;
-using Cryptography;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects.SATWSProcess;
-using AuditaNET.Authenticator;
+using ConnectorSATCore.Authenticator;
 using LORVAVEX.PROCNASA.BusinessLayer;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects;
-using LORVAVEX.PROCNASA.Constant;
 using System.Net.Security;
-using SATVerifier = AuditaNET.Verifier;
+using SATVerifier = ConnectorSATCore.VerificaSolicitudDescargaService;
 using SATRequester = AuditaNET.Requester;
-using SATDownloader = AuditaNET.Downloader;
-using LORVAVEX.PROCNASA.BusinessLayer.CLS_WebService;
+using SATDownloader = ConnectorSATCore.Downloader;
+using static LORVAVEX.PROCNASA.BusinessLayer.CLS_WebService;
+using VerificaSolicitudDescargaService = ConnectorSATCore.VerificaSolicitudDescargaService;
 
 namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATWSProcess
 {
@@ -160,7 +159,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATWSProcess
                 // This SOAP client posts the hand-built envelope from BuildRequestPOST rather than
                 // going through the WCF proxy, so the XML layout in that method is what the
                 // service actually receives.
-                PROCNASA.BusinessLayer.CLS_WebService.SOAP ws = new PROCNASA.BusinessLayer.CLS_WebService.SOAP("https://cfdidescargamasivasolicitud.clouda.sat.gob.mx/SolicitaDescargaService.svc?wsdl");
+                PROCNASA.BusinessLayer.CLS_WebService.SOAP ws = new PROCNASA.BusinessLayer.CLS_WebService.SOAP(Properties.Settings.Default.SATUrlSolicitud);
                 // The token is put into the header as is. The WCF path in SendRequestWSSAT_OLD
                 // URL-decodes it first.
                 var wsRequestInfo = BuildRequestPOST(soliD, Token);
@@ -250,7 +249,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATWSProcess
         private static SOAP.WsRequestInfo BuildRequestPOST(SolicitaDescargaService.SolicitudDescargaMasivaTercero request, string token)
         {
             var requestPost = new SOAP.WsRequestInfo();
-            var url = "https://cfdidescargamasivasolicitud.clouda.sat.gob.mx/SolicitaDescargaService.svc?WSDL";
+            var url = Properties.Settings.Default.SATUrlSolicitud;
             requestPost.SoapAction = @"http://DescargaMasivaTerceros.sat.gob.mx/ISolicitaDescargaService/SolicitaDescarga";
             requestPost.MethodName = @"SolicitaDescarga";
             requestPost.CustomHttpRequest = (HttpWebRequest)WebRequest.Create(url);

@@ -4,6 +4,8 @@ using LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer;
 using LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer.InternalBooks;
 using LORVAVEX.MINETRA.CoreFoundation.eBook.EntityObjects.InternalBooks;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.Funciones;
+using System.Linq;
+using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects.SATWSProcess;
 
 namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATWSProcess
 {
@@ -30,6 +32,30 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATWSProcess
             catch (Exception ex)
             {
                 throw new Exception(String.Format("AlterFieldsBySQL: {0}", ex.Message));
+            }
+        }
+
+        /// <summary>La última verificación que cumple el filtro (SQL) con sus paquetes; null cuando no hay.</summary>
+        public CLS_VerificacionInfo GetEntityObjectByFilter(string filter)
+        {
+            try
+            {
+                System.Data.DataTable dt = LORVAVEX.PROCNASA.DataAccess.SqlHelper.ExecuteDatatable($"SELECT TOP 1 * FROM [{CLS_Libros.Tabla(BookName)}] WHERE NUM_DOC > 0 AND {filter} ORDER BY NUM_DOC DESC", CLS_Libros.ConnectionString);
+                if (dt.Rows.Count == 0) return null;
+                System.Data.DataRow r = dt.Rows[0];
+                string ids = r["IDSPAQUETE"].ToString();
+                return new CLS_VerificacionInfo
+                {
+                    RFCSolicitante = r["RFCSOLICITANTE"].ToString(), IdSolicitud = r["IDSOLICITUD"].ToString(), EstadoSolicitud = r["ESTADOSOLICITUD"].ToString(),
+                    CodigoEstadoSolicitud = r["CODIGOESTADOSOLICITUD"].ToString(), CodEstatus = r["CODESTATUS"].ToString(), Mensaje = r["MENSAJE"].ToString(),
+                    NumeroCFDIs = r["NUMEROCFDIS"] == DBNull.Value ? 0 : Convert.ToInt32(r["NUMEROCFDIS"]), IdsPaquete = ids,
+                    Paquetes = ids.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries).Select(id => new CLS_PaqueteInfo { IdPaquete = id }).ToList(),
+                    EstatusAuditaNET = r["ESTATUSAUDITANET"] == DBNull.Value ? 0 : Convert.ToInt32(r["ESTATUSAUDITANET"])
+                };
+            }
+            catch (Exception ex)
+            {
+                throw new Exception(String.Format("GetEntityObjectByFilter: {0}", ex.Message));
             }
         }
     }

@@ -10,7 +10,6 @@ using CFDI.Draberex.Core.BusinessLayer.ProcessLogs;
 using CFDI.Draberex.Core.BusinessLayer.WebScraping;
 using CFDI.Draberex.Core.BusinessLayer.WebService;
 using CFDI.Draberex.Core.EntityObjects.Enums;
-using CFDI.Draberex.Core.EntityObjects.Global;
 using CFDI.Draberex.Core.EntityObjects.MissingInvoices;
 using CFDI.Draberex.Core.EntityObjects.ProcessLogs;
 

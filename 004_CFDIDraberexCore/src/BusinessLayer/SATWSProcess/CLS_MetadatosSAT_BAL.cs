@@ -1,7 +1,6 @@
 using CFDI.Draberex.Core.EntityObjects.Enums;
 using CFDI.Draberex.Core.EntityObjects.SATWSProcess;
 using CFDI.Draberex.Core.Global;
-using Consoft.AuditaNET.Core;
 using LORVAVEX.MINETRA.CoreFoundation.eBOOK.BusinessLayer;
 using LORVAVEX.MINETRA.CoreFoundation.eBOOK.EntityObjects;
 using LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer;

@@ -1,8 +1,6 @@
 using CFDI.Draberex.Core.DataLayer.WebScraping;
 using CFDI.Draberex.Core.EntityObjects.Enums;
 using CFDI.Draberex.Core.EntityObjects.WebScraping;
-using LORVAVEX.MINETRA.CoreFoundation.eBOOK.BusinessLayer;
-using LORVAVEX.MINETRA.CoreFoundation.eBOOK.EntityObjects;
 using LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer;
 using LORVAVEX.MINETRA.CoreFoundation.eBook.EntityObjects;
 using System;

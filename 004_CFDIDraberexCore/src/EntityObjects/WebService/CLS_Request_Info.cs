@@ -1,5 +1,4 @@
 using ConnectorSATCore.EntityObjects.Interfaces;
-using ConsoftData;
 using CFDI.Draberex.Core.EntityObjects.Enums;
 using System;
 

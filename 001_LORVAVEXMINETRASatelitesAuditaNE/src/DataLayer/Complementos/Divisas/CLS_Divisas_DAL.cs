@@ -90,8 +90,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.Complementos.Divis
             {
                 string sql = $"SELECT CAST(NUM_DOC AS DECIMAL(18, 0)) NUM_DOC, XMLSAT FROM [{Table("gMaestraSAT")}] WHERE NUM_DOC > 0 AND CAST(FECHAFACTURACIONSAT AS DATE) = @DIA " +
                              "ORDER BY NUM_DOC OFFSET @SKIP ROWS FETCH NEXT @TAKE ROWS ONLY";
-                Hashtable(out var parameters, "@DIA", day.Date, "@SKIP", (page - 1) * PageSize, "@TAKE", PageSize);
-                return SqlHelper.ExecuteDatatable(sql, parameters, ConnectionString, 600);
+                return SqlHelper.ExecuteDatatable(sql, new System.Collections.Hashtable { { "@DIA", day.Date }, { "@SKIP", (page - 1) * PageSize }, { "@TAKE", PageSize } }, ConnectionString, 600);
             }
             catch (Exception ex)
             {
@@ -119,12 +118,6 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.Complementos.Divis
         public void RenameExistTable()
         {
             SqlHelper.ExecuteNonQuery($"IF OBJECT_ID(N'Divisas', N'U') IS NOT NULL AND OBJECT_ID(N'{BookName}', N'U') IS NULL EXEC sp_rename N'Divisas', N'{BookName}'", ConnectionString);
-        }
-
-        private static void Hashtable(out System.Collections.Hashtable table, params object[] pairs)
-        {
-            table = new System.Collections.Hashtable();
-            for (int i = 0; i + 1 < pairs.Length; i += 2) table[pairs[i]] = pairs[i + 1];
         }
     }
 }
