@@ -63,6 +63,8 @@ namespace SATWebServices
                 { "/SolicitaDescargaService.svc|" + solicita + "SolicitaDescargaEmitidos", b => Solicita(b, "Emitidos") },
                 { "/SolicitaDescargaService.svc|" + solicita + "SolicitaDescargaRecibidos", b => Solicita(b, "Recibidos") },
                 { "/SolicitaDescargaService.svc|" + solicita + "SolicitaDescargaFolio", b => Solicita(b, "Folio") },
+                // Contrato anterior de una sola operación: con RfcEmisor pide emitidos; sin él, recibidos.
+                { "/SolicitaDescargaService.svc|" + solicita + "SolicitaDescarga", b => Solicita(b, string.IsNullOrEmpty((string)b.Element(Sat + "solicitud")?.Attribute("RfcEmisor")) ? "Recibidos" : "Emitidos", "SolicitaDescarga") },
                 { "/VerificaSolicitudDescargaService.svc|http://DescargaMasivaTerceros.sat.gob.mx/IVerificaSolicitudDescargaService/VerificaSolicitudDescarga", Verifica },
                 { "/DescargaMasivaService.svc|http://DescargaMasivaTerceros.sat.gob.mx/IDescargaMasivaTercerosService/Descargar", Descarga },
             };
@@ -191,7 +193,7 @@ namespace SATWebServices
                 new XElement(Auth + "AutenticaResponse", new XElement(Auth + "AutenticaResult", token)));
         }
 
-        private XElement Solicita(XElement body, string tipo)
+        private XElement Solicita(XElement body, string tipo, string operation = null)
         {
             XElement solicitud = body.Element(Sat + "solicitud");
             string id = Guid.NewGuid().ToString().ToUpperInvariant();
@@ -214,7 +216,7 @@ namespace SATWebServices
                     FechaInicial = Fecha((string)solicitud.Attribute("FechaInicial"), DateTime.MinValue),
                     FechaFinal = Fecha((string)solicitud.Attribute("FechaFinal"), DateTime.MaxValue),
                 };
-            string operation = "SolicitaDescarga" + tipo;
+            operation = operation ?? "SolicitaDescarga" + tipo;
             return Envelope(null, new XElement(Sat + (operation + "Response"),
                 new XElement(Sat + (operation + "Result"), new XAttribute("IdSolicitud", id), new XAttribute("CodEstatus", codEstatus), new XAttribute("Mensaje", mensaje))));
         }
