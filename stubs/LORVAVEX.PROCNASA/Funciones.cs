@@ -9,6 +9,16 @@ namespace LORVAVEX.PROCNASA
         /// <summary>
         /// SHA-256 of the UTF-8 text, as lower-case hexadecimal.
         /// </summary>
+        /// <summary>
+        /// Encodes a password the way the password table stores it. The maker's algorithm is hidden and not
+        /// reproduced: this stand-in's own one-way encoding is the SHA-256 hash, upper-case in the alternate form.
+        /// </summary>
+        public static string Codifica_(string Text, bool Alternate = false)
+        {
+            string hash = GetHash_SHA256(Text);
+            return Alternate ? hash.ToUpperInvariant() : hash;
+        }
+
         public static string GetHash_SHA256(string Text)
         {
             using (SHA256 sha = SHA256.Create())

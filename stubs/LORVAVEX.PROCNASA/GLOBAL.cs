@@ -5,5 +5,6 @@ namespace LORVAVEX.PROCNASA
     {
         public static BusinessLayer.CLS_Config99 CONFIG { get; set; }
         public static Classes.CLS_USUARIO gUsuario { get; set; }
+        public static BusinessLayer.CLS_ConfigCorp CONFIG_CORP { get; set; } = new BusinessLayer.CLS_ConfigCorp();
     }
 }

@@ -1,9 +1,10 @@
 // Stand-in for LicenseCore.CLS_StatisticalService, the client of the maker's usage-statistics web
 // service. The service and its address are not known: calls go as JSON over HTTP POST to
-// ServiceUrl/<operation> with the credentials as Basic authorization. ServiceUrl is empty unless
-// set, and then every call fails into the caller's error path.
+// ServiceUrl/<operation> with the credentials as Basic authorization. ServiceUrl comes from
+// appSettings StatisticalServiceUrl; without it every call fails into the caller's error path.
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Net;
 using System.Text;
 using LORVAVEX.PROCNASA.BusinessLayer;
@@ -12,7 +13,7 @@ namespace LicenseCore
 {
     public class CLS_StatisticalService
     {
-        public static string ServiceUrl { get; set; }
+        public static string ServiceUrl { get; set; } = ConfigurationManager.AppSettings["StatisticalServiceUrl"];
 
         private readonly string User;
         private readonly string Password;

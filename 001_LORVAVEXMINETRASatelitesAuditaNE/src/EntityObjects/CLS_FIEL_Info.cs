@@ -22,6 +22,13 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects
             public string Password { get; set; }
             public string PfxFilePath { get; set; }
 
+            /// <summary>Guarda el PFX del proyecto en la carpeta temporal (FIEL_&lt;proyecto&gt;.pfx).</summary>
+            public void SaveToDisk(string projectId)
+            {
+                PfxFilePath = Path.Combine(Path.GetTempPath(), $"FIEL_{projectId}.pfx");
+                SaveToDisk();
+            }
+
             /// <summary>Guarda el PFX en PfxFilePath (en la carpeta temporal cuando no tiene ruta).</summary>
             public void SaveToDisk()
             {

@@ -10,11 +10,11 @@ namespace ServerZeroCore.BusinessLayer
 {
     /// <summary>
     /// Notificaciones push por la API REST del proveedor (App_Id y Authorization de la tarea). La
-    /// dirección se toma de appSettings PushNotificationsUrl.
+    /// dirección se toma de appSettings PushNotificationsUrl; sin ella el envío falla.
     /// </summary>
     public static class CLS_PushNotifications
     {
-        public static string PushNotificationsUrl { get; set; } = ConfigurationManager.AppSettings["PushNotificationsUrl"] ?? "https://onesignal.com/api/v1/notifications";
+        public static string PushNotificationsUrl { get; set; } = ConfigurationManager.AppSettings["PushNotificationsUrl"] ?? string.Empty;
 
         public class PushNotificationInfo
         {

@@ -20,12 +20,23 @@ namespace ServerZeroCore.BusinessLayer
         public const string TrayClientId = "6c959444-97b6-4ff5-aed1-c99302e9132e";
         public const string TrayFileName = "ServerZeroTray.exe";
 
+        private static readonly object TrayLock = new object();
+
         /// <summary>
         /// Returns when the tray is connected; otherwise starts it in the session of the configured
         /// user (the console user when none is set) and waits up to 30 s for it to connect. Throws
-        /// when that can't be done.
+        /// when that can't be done. Outside Windows there are no user sessions: the tray is started
+        /// as a plain process. One caller at a time, so the monitor and a task don't both start it.
         /// </summary>
         public static void VerifyTray(CLS_Configuration_BAL ConfigurationBal)
+        {
+            lock (TrayLock)
+            {
+                StartTray(ConfigurationBal);
+            }
+        }
+
+        private static void StartTray(CLS_Configuration_BAL ConfigurationBal)
         {
             if (IsTrayConnected())
             {
@@ -38,18 +49,25 @@ namespace ServerZeroCore.BusinessLayer
                 throw new Exception($"No se encontró la aplicación de la bandeja ({TrayPath}).");
             }
 
-            CLS_GeneralConfig_Info GeneralConfig = ConfigurationBal?.GetEntityGeneralConfig();
-            string WinUser = string.IsNullOrWhiteSpace(GeneralConfig?.WinUser) ? Funciones.GetWindowsCurrentUserName() : GeneralConfig.WinUser.Trim();
-            int SessionId = Funciones.GetWindowsUserSessionId(WinUser);
-            if (SessionId < 0)
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
             {
-                throw new Exception($"El usuario {WinUser} no tiene una sesión iniciada.");
+                Process.Start(new ProcessStartInfo(TrayPath) { UseShellExecute = false, WorkingDirectory = Path.GetDirectoryName(TrayPath) })?.Dispose();
             }
-
-            // One tray per session: one that is already running only gets time to connect.
-            if (!Process.GetProcessesByName(Path.GetFileNameWithoutExtension(TrayFileName)).Any(x => x.SessionId == SessionId))
+            else
             {
-                StartInSession(TrayPath, SessionId);
+                CLS_GeneralConfig_Info GeneralConfig = ConfigurationBal?.GetEntityGeneralConfig();
+                string WinUser = string.IsNullOrWhiteSpace(GeneralConfig?.WinUser) ? Funciones.GetWindowsCurrentUserName() : GeneralConfig.WinUser.Trim();
+                int SessionId = Funciones.GetWindowsUserSessionId(WinUser);
+                if (SessionId < 0)
+                {
+                    throw new Exception($"El usuario {WinUser} no tiene una sesión iniciada.");
+                }
+
+                // One tray per session: one that is already running only gets time to connect.
+                if (!Process.GetProcessesByName(Path.GetFileNameWithoutExtension(TrayFileName)).Any(x => x.SessionId == SessionId))
+                {
+                    StartInSession(TrayPath, SessionId);
+                }
             }
 
             DateTime Limit = DateTime.Now.AddSeconds(30);

@@ -29,6 +29,43 @@ namespace LORVAVEX.PROCNASA.DataAccess
                 return table;
             });
 
+        /// <summary>True when a connection opens with the given connection string.</summary>
+        public static bool VerifyDatabaseConnection(string connectionString)
+        {
+            try
+            {
+                using (SqlConnection conn = new SqlConnection(connectionString))
+                {
+                    conn.Open();
+                    return true;
+                }
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>Whether the procedure exists in the system database of the configuration.</summary>
+        public static bool StoreProcedureExists(string name)
+            => ExecuteDatatable("SELECT 1 FROM sys.procedures WHERE name = @NAME", new Hashtable { { "@NAME", name } }, GLOBAL.CONFIG?.SystemConnectionString, 30).Rows.Count > 0;
+
+        /// <summary>Runs the command on a connection the caller opened, in its transaction (or none).</summary>
+        public static int ExecuteNonQuery(string sql, SqlConnection connection, SqlTransaction transaction)
+        {
+            using (SqlCommand cmd = new SqlCommand(sql, connection, transaction))
+                return cmd.ExecuteNonQuery();
+        }
+
+        public static DataTable GetTableFromStoredProcedure(string procedure, Hashtable parameters, string connectionString, int timeout)
+            => Run(procedure, parameters, connectionString, timeout, cmd =>
+            {
+                cmd.CommandType = CommandType.StoredProcedure;
+                DataTable table = new DataTable();
+                using (SqlDataAdapter adapter = new SqlDataAdapter(cmd)) adapter.Fill(table);
+                return table;
+            });
+
         private static T Run<T>(string sql, Hashtable parameters, string connectionString, int timeout, Func<SqlCommand, T> action)
         {
             SqlTransaction tran = CHKConnections?.GetTransaction(connectionString);

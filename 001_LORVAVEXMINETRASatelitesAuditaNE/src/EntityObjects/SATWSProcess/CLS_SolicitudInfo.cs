@@ -18,6 +18,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects.SATWSProcess
             Vencida = 6
         }
 
+        public int Id { get; set; }
         public string RFCSolicitante { get; set; }
         public string RFCEmisor { get; set; }
         public string RFCReceptor { get; set; }
@@ -28,5 +29,14 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects.SATWSProcess
         public string Mensaje { get; set; }
         public Estatus EstatusAuditaNET { get; set; }
         public string DescEstatusAuditaNET { get; set; }
+        public DateTime FechaSolicitud { get; set; }
+        public bool ImportClients { get; set; }
+        public bool ImportEmployes { get; set; }
+        public bool ImportEmployesProduct { get; set; }
+        public bool ImportProducts { get; set; }
+        public bool ImportSuplierProduct { get; set; }
+        public bool ImportSuppliers { get; set; }
+        public bool KeepFiles { get; set; }
+        public bool Overwrite { get; set; }
     }
 }

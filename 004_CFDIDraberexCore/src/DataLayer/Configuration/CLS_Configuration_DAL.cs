@@ -36,8 +36,12 @@ namespace CFDI.Draberex.Core.DataLayer.Configuration
 
         #region Constructores
 
+        /// <summary>
+        /// The file next to this assembly where it was loaded from (its code base, which stays the
+        /// same when the assembly is shadow-copied).
+        /// </summary>
         public CLS_Configuration_DAL()
-            : this(Path.Combine(Path.GetDirectoryName(typeof(CLS_Configuration_DAL).Assembly.Location), Properties.Resources.ConfigurationFileName))
+            : this(Path.Combine(Path.GetDirectoryName(new Uri(typeof(CLS_Configuration_DAL).Assembly.CodeBase).LocalPath), Properties.Resources.ConfigurationFileName))
         {
         }
 

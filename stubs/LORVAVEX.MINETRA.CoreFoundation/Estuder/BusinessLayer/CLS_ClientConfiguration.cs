@@ -11,10 +11,11 @@ namespace LORVAVEX.MINETRA.CoreFoundation.Estuder.BusinessLayer
         /// <summary>Null when there is no configuration row.</summary>
         public CLS_EstuderConfigurationInfo GetConfig()
         {
-            DataTable t = Db.Table(Db.Estuder, "SELECT TOP 1 ID, THEME, IMAGENAME, OPTIONTYPEID FROM dbCLIENTCONFIG ORDER BY ID");
+            DataTable t = Db.Table(Db.Estuder, "SELECT TOP 1 * FROM dbCLIENTCONFIG ORDER BY ID");
             if (t.Rows.Count == 0) return null;
             DataRow r = t.Rows[0];
-            return new CLS_EstuderConfigurationInfo { Id = Db.Num(r, "ID"), Theme = Db.Str(r, "THEME"), ImageName = Db.Str(r, "IMAGENAME"), OptionTypeId = Db.Num(r, "OPTIONTYPEID") };
+            return new CLS_EstuderConfigurationInfo { Id = Db.Num(r, "ID"), Theme = Db.Str(r, "THEME"), ImageName = Db.Str(r, "IMAGENAME"), OptionTypeId = Db.Num(r, "OPTIONTYPEID"),
+                AdministratorEmail = Db.Str(r, "ADMINISTRATOREMAIL"), SmtpServer = Db.Str(r, "SMTPSERVER"), SmtpPort = Db.Num(r, "SMTPPORT"), SmtpLogin = Db.Str(r, "SMTPLOGIN"), SmtpPass = Db.Str(r, "SMTPPASS"), SmtpSSL = Db.Bool(r, "SMTPSSL") };
         }
 
         public int Save(CLS_EstuderConfigurationInfo info)

@@ -9,5 +9,11 @@ namespace LORVAVEX.MINETRA.CoreFoundation.Estuder.EntityObjects
         public string ImageName { get; set; }
         /// <summary>Menu item (its id) run when the client starts.</summary>
         public int OptionTypeId { get; set; }
+        public string AdministratorEmail { get; set; }
+        public string SmtpServer { get; set; }
+        public int SmtpPort { get; set; }
+        public string SmtpLogin { get; set; }
+        public string SmtpPass { get; set; }
+        public bool SmtpSSL { get; set; }
     }
 }

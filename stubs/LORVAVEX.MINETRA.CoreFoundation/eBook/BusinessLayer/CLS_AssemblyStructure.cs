@@ -20,7 +20,7 @@ namespace LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer
         public abstract List<CLS_BookStructure> GetDefaultBookStruct();
 
         private static string SqlType(EntityObjects.CLS_Template_Fields f)
-            => f.FieldType == "NUMERO" ? "DECIMAL(28, 6)" : f.FieldType == "FECHA" ? "DATETIME" : f.FieldType == "LOGICO" ? "BIT"
+            => f.FieldType == "NUMERO" ? "DECIMAL(28, 6)" : f.FieldType == "FECHA" ? "DATETIME" : f.FieldType == "LOGICO" || f.FieldType == "SINO" ? "BIT"
              : f.FieldType == "IMAGEN" ? "VARBINARY(MAX)" : f.Length > 0 && f.Length <= 4000 ? $"NVARCHAR({f.Length})" : "NVARCHAR(MAX)";
 
         private static void CreateTable(string table, string keyColumns, IEnumerable<EntityObjects.CLS_Template_Fields> fields)

@@ -14,7 +14,7 @@ namespace LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer
             DataTable t = Db.Table(ConnectionString, "SELECT Q.CVE_BLOQ, Q.DES_BLOQ, Q.DESCRIPCION, M.TAB_ENC, M.TAB_DET FROM dbCONF_BLOQ Q INNER JOIN dbMAESTRA M ON M.CVE_BLOQ = Q.CVE_BLOQ WHERE Q.DES_BLOQ = @BOOK AND Q.ESTATUS = 'A'", "@BOOK", bookName);
             if (t.Rows.Count == 0) return null;
             DataRow r = t.Rows[0];
-            return new CLS_BookInfo { Id = Db.Num(r, "CVE_BLOQ"), Name = Db.Str(r, "DES_BLOQ"), Description = Db.Str(r, "DESCRIPCION"), HeaderTableName = Db.Str(r, "TAB_ENC"), DetailTableName = Db.Str(r, "TAB_DET") };
+            return new CLS_BookInfo { Id = Db.Num(r, "CVE_BLOQ"), TemplateId = Db.Num(r, "CVE_BLOQ"), Name = Db.Str(r, "DES_BLOQ"), Description = Db.Str(r, "DESCRIPCION"), HeaderTableName = Db.Str(r, "TAB_ENC"), DetailTableName = Db.Str(r, "TAB_DET") };
         }
 
         public int GetBookId(string bookName) => GetBook(bookName)?.Id ?? 0;

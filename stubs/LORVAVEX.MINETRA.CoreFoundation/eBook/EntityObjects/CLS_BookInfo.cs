@@ -11,6 +11,8 @@ namespace LORVAVEX.MINETRA.CoreFoundation.eBook.EntityObjects
         public string HeaderTableName { get; set; }
         public string DetailTableName { get; set; }
         public bool IsForModule { get; set; }
+        /// <summary>The book's template; in this stand-in the template of a book is identified by the book's id.</summary>
+        public int TemplateId { get; set; }
         public eStatus Status { get; set; } = eStatus.Activo;
     }
 }

@@ -16,5 +16,11 @@ namespace LORVAVEX.MINETRA.CoreFoundation.eBook.EntityObjects
         public int Length { get; set; }
         public bool isMandatory { get; set; }
         public bool ActualizaChecka { get; set; }
+        public string Letter { get; set; }
+        public string DefaultValue { get; set; }
+        public bool Hide { get; set; }
+        public bool MultiLine { get; set; }
+        public bool Read_Only { get; set; }
+        public bool IsEmail { get; set; }
     }
 }

@@ -9,5 +9,6 @@ namespace LORVAVEX.MINETRA.CoreFoundation.eBook.EntityObjects.InternalBooks
         public string EmailSender { get; set; }
         public string Subject { get; set; }
         public string Body { get; set; }
+        public bool SendViaConsoftWebService { get; set; }
     }
 }
