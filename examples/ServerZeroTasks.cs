@@ -25,6 +25,7 @@ namespace Examples
     {
         private const string AppId = "0e5a7c1d-4b2f-4f7e-9d3a-6c8b1e2f3a4d";
         private const string AppAlias = "Ejemplo";
+        private const string GuiId = "9f3b2c1a-5d4e-4f6a-8b7c-0d1e2f3a4b5c";
 
         public static void Run(string[] args)
         {
@@ -118,7 +119,7 @@ namespace Examples
                 }
             };
             App.Connect();
-            CLS_ServerZeroClient Gui = new CLS_ServerZeroClient(Guid.NewGuid().ToString(), "GUI") { IsGUI = true, HostName = Host, Port = Port };
+            CLS_ServerZeroClient Gui = new CLS_ServerZeroClient(GuiId, "GUI") { IsGUI = true, HostName = Host, Port = Port };
             Gui.OnResponseReceived += (sender, e) =>
             {
                 if (e.Id == "CLIENT_RESPONSE") Console.WriteLine($"GUI <- {e.Description}");
