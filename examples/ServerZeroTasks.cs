@@ -42,7 +42,7 @@ namespace Examples
             else
             {
                 Console.WriteLine("ServerZeroTasks config [serverzero-dir] [smtp-port] [services-url]");
-                Console.WriteLine("ServerZeroTasks run aplicacion|lista|equipo|equipo-inexistente|base-de-datos|aplicacion-cliente|push|proceso|proceso-remoto [serverzero-dir] [host] [port]");
+                Console.WriteLine("ServerZeroTasks run aplicacion|lista|equipo|equipo-inexistente|base-de-datos|aplicacion-cliente|push|proceso|proceso-remoto|draberex-chk|draberex-cfdidown|draberex-opcion [serverzero-dir] [host] [port]");
             }
         }
 
@@ -64,6 +64,11 @@ namespace Examples
             SaveTask(Dal, new CLS_Task_Info { Key = "tarea-push", TaskType = eTipoTarea.ENVIAR_NOTIFICACION_PUSH, TaskDescription = "Aviso push", Index = 2, User = "jugador-1" + Environment.NewLine + "jugador-2", AppId = "app-ejemplo", Authorization = "clave-rest", Title = "ServerZero", Message = "Hubo tareas con error", Description = "Resultado de las tareas", Parameters = "Alta" }, "push");
             SaveTask(Dal, new CLS_Task_Info { Key = "tarea-proceso", TaskType = eTipoTarea.EJECUTAR_PROCESO, TaskDescription = "Proceso (DLL sin CLS_Execute)", Path = DllWithoutClsExecute, Parameters = "&EXECKEY" }, "proceso");
             SaveTask(Dal, new CLS_Task_Info { Key = "tarea-proceso-remoto", TaskType = eTipoTarea.EJECUTAR_PROCESO, TaskDescription = "Proceso remoto (DLL sin CLS_Execute)", Path = DllWithoutClsExecute, Parameters = "&EXECKEY", RemoteExecution = true }, "proceso-remoto");
+            // The Draberex plug-in as part 004 builds it, with its files beside it (Lorvavex.sys, ControlFile.txt).
+            string PlugIn = Path.GetFullPath(Path.Combine("004_CFDIDraberexCore", "bin", "Debug", "net48", "CFDI.Draberex.Core.dll"));
+            SaveTask(Dal, new CLS_Task_Info { Key = "tarea-draberex-chk", TaskType = eTipoTarea.EJECUTAR_PROCESO, TaskDescription = "Draberex: estructura", Path = PlugIn, Parameters = "user pwd CHK" }, "draberex-chk");
+            SaveTask(Dal, new CLS_Task_Info { Key = "tarea-draberex-cfdidown", TaskType = eTipoTarea.EJECUTAR_PROCESO, TaskDescription = "Draberex: descarga de CFDI", Path = PlugIn, Parameters = "user pwd CFDIDOWN 1" }, "draberex-cfdidown");
+            SaveTask(Dal, new CLS_Task_Info { Key = "tarea-draberex-opcion", TaskType = eTipoTarea.EJECUTAR_PROCESO, TaskDescription = "Draberex: opción inexistente", Path = PlugIn, Parameters = "user pwd NOEXISTE" }, "draberex-opcion");
             SaveTask(Dal, new CLS_Task_Info { Key = "tarea-notificacion", TaskType = eTipoTarea.SOLICITUD_DE_NOTIFICACION, TaskDescription = "Notificar a Ejemplo", AppId = AppId, Title = AppAlias, Index = 1 }, null);
             SaveTask(Dal, new CLS_Task_Info { Key = "tarea-notificacion-ws", TaskType = eTipoTarea.SOLICITUD_DE_NOTIFICACION_POR_WEB_SERVICE, TaskDescription = "Notificar al servicio web", URL = ServicesUrl.TrimEnd('/') + "/TellMe/ProcessNotificationByRequest", Index = 2 }, null);
             SaveTask(Dal, new CLS_Task_Info { Key = "tarea-correo", TaskType = eTipoTarea.ENVIAR_CORREO, TaskDescription = "Correo con resultados", EmailTemplateKey = Template.Key, BackgroundApp = true }, null);

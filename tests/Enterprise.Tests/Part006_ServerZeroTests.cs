@@ -218,7 +218,8 @@ namespace Enterprise.Tests
         /// <summary>
         /// Each kind of task configured through the DAL and asked through the socket; the program
         /// is opened by the tray that VerifyTray starts, the remote process by the remote executor,
-        /// and a DLL without CLS_Execute takes the plug-in host's error path.
+        /// a DLL without CLS_Execute takes the plug-in host's error path, and the Draberex plug-in,
+        /// loaded from part 004's own folder, answers its login failure (no SQL Server here).
         /// </summary>
         [Theory]
         [InlineData("{TaskType:'EJECUTAR_APLICACION',Path:'/bin/sleep',Parameters:'3'}", eTaskStatus.OK, "iniciada (proceso")]
@@ -228,6 +229,8 @@ namespace Enterprise.Tests
         [InlineData("{TaskType:'MONITOREAR_EQUIPO_EN_RED',Server:'equipo-inexistente.invalid'}", eTaskStatus.ERROR, "equipo-inexistente.invalid")]
         [InlineData("{TaskType:'EJECUTAR_PROCESO',Path:'%BASE%/LicenseCore.dll',Parameters:'&EXECKEY'}", eTaskStatus.ERROR, "No existe la clase \"CLS_Execute\"")]
         [InlineData("{TaskType:'EJECUTAR_PROCESO',Path:'%BASE%/LicenseCore.dll',Parameters:'&EXECKEY',RemoteExecution:true}", eTaskStatus.ERROR, "No existe la clase \"CLS_Execute\"")]
+        [InlineData("{TaskType:'EJECUTAR_PROCESO',Path:'%BASE%/../../../../../004_CFDIDraberexCore/bin/Debug/net48/CFDI.Draberex.Core.dll',Parameters:'user pwd CHK'}", eTaskStatus.ERROR, "No fue posible conectarse con los datos de conexion: Draberex")]
+        [InlineData("{TaskType:'EJECUTAR_PROCESO',Path:'%BASE%/../../../../../004_CFDIDraberexCore/bin/Debug/net48/CFDI.Draberex.Core.dll',Parameters:'user pwd CFDIDOWN 1'}", eTaskStatus.ERROR, "No fue posible conectarse con los datos de conexion: Draberex")]
         public void Task_AskedThroughSocket_RunsAndSavesBitacora(string TaskJson, eTaskStatus Expected, string Message)
         {
             int Port = FreePort();
@@ -248,6 +251,13 @@ namespace Enterprise.Tests
                 Assert.Equal((int)Expected, Run.StatusId);
                 Assert.Contains(Message, Run.Message);
                 Assert.Equal(Task.TaskType.ToString(), Run.TaskType);
+                if (Task.Path?.EndsWith("CFDI.Draberex.Core.dll") == true)
+                {
+                    // The plug-in's own answer, read back as the notification request reads it.
+                    System.Data.DataSet Answer = new System.Data.DataSet();
+                    Answer.ReadXml(new StringReader(((Response)CLS_Json.DeserializeObject(Run.Data.ToString(), typeof(Response))).Data));
+                    Assert.Equal(new object[] { "1", "False", Run.Message }, Answer.Tables["Response"].Rows[0].ItemArray.Take(3).ToArray());
+                }
             }
             finally
             {
