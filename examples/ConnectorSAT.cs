@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.IO.Compression;
+using System.Linq;
 using System.Threading;
 
 using ConnectorSATCore.BusinessLayer;
@@ -71,7 +73,11 @@ namespace Examples
                     {
                         var error = string.Empty;
                         var descarga = sat.DownloadFromSWSATOneByOneNew(solicitud, folder, ref error, paquete);
-                        Console.WriteLine("  Download {0}: {1}", paquete.IdPaquete, descarga != null ? descarga.RutaZip : error);
+                        if (descarga == null)
+                            Console.WriteLine("  Download {0}: {1}", paquete.IdPaquete, error);
+                        else
+                            using (var zip = ZipFile.OpenRead(descarga.RutaZip))
+                                Console.WriteLine("  Download {0}: {1} [{2}]", paquete.IdPaquete, descarga.RutaZip, String.Join(", ", zip.Entries.Select(e => e.Name)));
                     }
             }
 

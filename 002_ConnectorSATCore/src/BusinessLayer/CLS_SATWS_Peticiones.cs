@@ -1353,7 +1353,7 @@ namespace ConnectorSATCore.BusinessLayer
                     // The file name is the package id with ".zip". File.Create overwrites an
                     // existing file of that name.
                     string str1 = string.Format("{0}.zip", (object)iPaquete.IdPaquete);
-                    string str2 = string.Format("{0}\\{1}", (object)path, (object)str1);
+                    string str2 = Path.Combine(path, str1);
 
                     // Only a "5000" status carries a package; any other status is reported in
                     // ErrorMssgOutput and no zip is written.
@@ -1663,7 +1663,7 @@ namespace ConnectorSATCore.BusinessLayer
                             if (Respuesta.CodEstatus != "5000")
                                 throw new Exception(string.Format("No se pudo obtener el IdPaquete {0}.|{3} CodEstatus:{1} |{3} Mensaje:{2}| {3}", (object)paquete.IdPaquete, Respuesta.CodEstatus, Respuesta.Mensaje, (object)Environment.NewLine));
                             string str1 = string.Format("{0}.zip", (object)paquete.IdPaquete);
-                            string str2 = string.Format("{0}\\{1}", (object)path, (object)str1);
+                            string str2 = Path.Combine(path, str1);
                             // Each zip is saved as "<folder>\<IdPaquete>.zip". An existing file is
                             // overwritten.
                             FileStream fileStream = File.Create(str2);
@@ -1737,7 +1737,7 @@ namespace ConnectorSATCore.BusinessLayer
                         if (Respuesta.CodEstatus != "5000")
                             throw new Exception(string.Format("No se pudo obtener el IdPaquete {0}.{3} CodEstatus:{1} {3} Mensaje:{2}| {3}", (object)iPaquete.IdPaquete, Respuesta.CodEstatus, Respuesta.Mensaje, (object)Environment.NewLine));
                         string str1 = string.Format("{0}.zip", (object)iPaquete.IdPaquete);
-                        string str2 = string.Format("{0}\\{1}", (object)path, (object)str1);
+                        string str2 = Path.Combine(path, str1);
                         FileStream fileStream = File.Create(str2);
                         Paquete.CopyTo((Stream)fileStream);
                         fileStream.Close();
