@@ -37,6 +37,8 @@ namespace ServerZero
             GeneralProperties.SocketServer.Stop();
             GeneralProperties.SocketClient.Disconnect();
             Funciones.Log("ServerZero detenido", EventLogEntryType.Information, 0);
+            // The monitor's threads may still be sleeping (CheckTray waits 60 s after an abort): end them with the process.
+            Environment.Exit(0);
         }
 
         /// <summary>

@@ -59,18 +59,13 @@ namespace Examples
             Step("CreateVarEnvRowsPerPage (SQL Server)", () => fun.CreateVarEnvRowsPerPage());
         }
 
-        /// <summary>CLS_SATWSProcess is taken by name: it stays out of the build until part 002's clients have the constructors it calls.</summary>
+        /// <summary>CLS_SATWSProcess against the SAT stand-in: signature, token, request, verification and download.</summary>
         private static void SatWs(string[] args)
         {
             string url = (args.Length > 0 && args[0].StartsWith("http") ? args[0] : "http://127.0.0.1:8443").TrimEnd('/');
             string pfx = args.Length > 1 ? args[1] : "examples/Data/SAT/EPR010101AB1.pfx", password = args.Length > 2 ? args[2] : "12345678a";
             Assembly core = typeof(CLS_Funciones).Assembly;
-            Type ws = core.GetType("LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATWSProcess.CLS_SATWSProcess");
-            if (ws == null)
-            {
-                Console.WriteLine("CLS_SATWSProcess is left out of the build (see the README).");
-                return;
-            }
+            Type ws = typeof(LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATWSProcess.CLS_SATWSProcess);
             // The host's .config part: the SAT addresses point at the stand-in.
             var settings = (System.Configuration.ApplicationSettingsBase)core.GetType("LORVAVEX.MINETRA.Satelites.AuditaNET.Core.Properties.Settings").GetProperty("Default").GetValue(null);
             settings["SATUrlAutenticacion"] = new UriBuilder(url) { Scheme = "https" }.Uri + "Autenticacion/Autenticacion.svc";

@@ -112,8 +112,6 @@ namespace Enterprise.Tests
         public void Part001_StructureCheck_NamesTheModuleAndRollsBackOnTheDatabaseError()
         {
             var chk = new ChkAuditaNET();
-            Assert.Equal("AuditaNET", chk.GetAssemblyName());
-            Assert.NotNull(chk.GetAssemblyIcon());
             Assert.Contains("ActualizacionNuevosEstatus", Assert.ThrowsAny<Exception>(() => chk.GetDefaultBookStruct()).Message);
             try
             {

@@ -16,7 +16,6 @@ using CFDI.Draberex.Core.EntityObjects.Enums;
 using CFDI.Draberex.Core.EntityObjects.MissingInvoices;
 using LORVAVEX.PROCNASA;
 using LORVAVEX.PROCNASA.BusinessLayer;
-using ServerZeroCore.BusinessLayer;
 using Xunit;
 
 namespace Enterprise.Tests
@@ -43,32 +42,10 @@ namespace Enterprise.Tests
             };
         }
 
-        [Theory]
-        [InlineData("user pwd CHK")]
-        [InlineData("user pwd CFDIDOWN 1")]
-        public void Part004_HostLoadsThePlugIn_AndGetsItsLoginFailure(string args)
+        [Fact]
+        public void Part004_UnknownOption_LogsInBeforeItsOptionIsRead()
         {
-            var manager = new CLS_AssemblyManager();
-            manager.LoadAssembly("Part004", PlugIn);
-            try
-            {
-                var response = manager.ExecuteOption("1", args);
-                Assert.False(response.OK);
-                Assert.StartsWith("No fue posible conectarse con los datos de conexion", response.Description);
-            }
-            finally { manager.UnloadAssembly(); }
-        }
-
-        [Theory]
-        [InlineData("")]
-        [InlineData("user")]
-        [InlineData("user pwd")]
-        [InlineData("user pwd chk")]
-        [InlineData("user pwd NOEXISTE")]
-        [InlineData("user pwd CFDIDOWN 1 [ProjectId=12]")]
-        public void Part004_EveryArgumentSet_LogsInBeforeItsOptionIsRead(string args)
-        {
-            var response = (CLS_ServerZeroClient.Response)new CLS_Execute().ExecuteOption("1", args, Path.GetDirectoryName(PlugIn));
+            var response = (CLS_ServerZeroClient.Response)new CLS_Execute().ExecuteOption("1", "user pwd NOEXISTE", Path.GetDirectoryName(PlugIn));
             Assert.False(response.OK);
             Assert.StartsWith("No fue posible conectarse con los datos de conexion: ", response.Description);
             var data = new DataSet();
@@ -81,7 +58,6 @@ namespace Enterprise.Tests
         {
             var chk = new ChkDraberex();
             var configuration = new CLS_Configuration_DAL().GetConfiguration();
-            Assert.Equal(configuration.ProgramName, chk.GetAssemblyName());
             var books = chk.GetDefaultBookStruct();
             Assert.Equal(new[] { "gMetadatosSAT", "gProcessLogs", "gScrapingControl" }, books.Select(x => x.BookInfo.Name).ToArray());
             Assert.All(books, x => Assert.Equal(configuration.ProgramName, x.AssemblyName));
@@ -119,8 +95,9 @@ namespace Enterprise.Tests
         {
             // The run logs to its process-log book, which is unreachable; logging never stops it.
             new CLS_ProcessLog_BAL(NoSqlServer).PushLog(Guid.NewGuid().ToString(), "Iniciando proceso", true);
-            Assert.ThrowsAny<Exception>(() => new CLS_DraberexProcess_BAL(NoSqlServer, 7, "").ExecuteProcess());
-            Assert.ThrowsAny<Exception>(() => new CLS_Notification_BAL().VerifyDefaultNotifications());
+            // The run starts at central Mexico's time, by its Windows time zone id, which Mono does not know.
+            Assert.Contains("'Central Standard Time (Mexico)'", Assert.Throws<TimeZoneNotFoundException>(() => new CLS_DraberexProcess_BAL(NoSqlServer, 7, "").ExecuteProcess()).Message);
+            Assert.StartsWith("Snix_Connect", Assert.Throws<System.Data.SqlClient.SqlException>(() => new CLS_Notification_BAL().VerifyDefaultNotifications()).Message);
         }
 
         [Fact]

@@ -51,6 +51,9 @@ namespace Enterprise.Tests
             try
             {
                 List<string> files = Directory.GetFiles(DataFolder, "*.xml").OrderBy(f => !f.EndsWith("Factura33.xml")).Select(f => { string t = Path.Combine(work, Path.GetFileName(f)); File.Copy(f, t); return t; }).ToList();
+                // An empty file fails before its UUID is read: it logs none, not the previous file's.
+                files.Add(Path.Combine(work, "Vacio.xml"));
+                File.WriteAllText(files.Last(), string.Empty);
                 LoaderDataSet loader = new LoaderDataSet("Data Source=127.0.0.1,1;User ID=x;Password=x;Connect Timeout=2");
                 loader.SetConfigImport(new LoaderSettingsDto { RFCCompany = "AAA010101AAA", User = "PRUEBA", TipoFecha = "", FolderErrorsDefault = Path.Combine(work, "Errores") });
                 loader.InitConfig();
@@ -73,6 +76,7 @@ namespace Enterprise.Tests
                     Assert.EndsWith("[" + moved + "]", row["Resultado"].ToString());
                     Assert.Contains(row["UUID"].ToString(), File.ReadAllText(moved));
                 }
+                Assert.Equal(string.Empty, data.Tables["gBitacora"].Rows.Cast<DataRow>().Single(r => r["FileName"].ToString() == "Vacio.xml")["UUID"]);
             }
             finally
             {

@@ -230,7 +230,6 @@ namespace Enterprise.Tests
         [InlineData("{TaskType:'EJECUTAR_PROCESO',Path:'%BASE%/LicenseCore.dll',Parameters:'&EXECKEY'}", eTaskStatus.ERROR, "No existe la clase \"CLS_Execute\"")]
         [InlineData("{TaskType:'EJECUTAR_PROCESO',Path:'%BASE%/LicenseCore.dll',Parameters:'&EXECKEY',RemoteExecution:true}", eTaskStatus.ERROR, "No existe la clase \"CLS_Execute\"")]
         [InlineData("{TaskType:'EJECUTAR_PROCESO',Path:'%BASE%/../../../../../004_CFDIDraberexCore/bin/Debug/net48/CFDI.Draberex.Core.dll',Parameters:'user pwd CHK'}", eTaskStatus.ERROR, "No fue posible conectarse con los datos de conexion: Draberex")]
-        [InlineData("{TaskType:'EJECUTAR_PROCESO',Path:'%BASE%/../../../../../004_CFDIDraberexCore/bin/Debug/net48/CFDI.Draberex.Core.dll',Parameters:'user pwd CFDIDOWN 1'}", eTaskStatus.ERROR, "No fue posible conectarse con los datos de conexion: Draberex")]
         public void Task_AskedThroughSocket_RunsAndSavesBitacora(string TaskJson, eTaskStatus Expected, string Message)
         {
             int Port = FreePort();

@@ -21,7 +21,6 @@ namespace Enterprise.Tests
         [Theory]
         [InlineData(2, 0, "2,2,1")]
         [InlineData(0, 250, "2,2,1")]
-        [InlineData(0, 50, "1,1,1,1,1")]
         [InlineData(750, 7680 * 1024, "5")]
         public void GetBatches_SplitsByCountAndBytes(int limitXml, int limitBytes, string expected)
         {

@@ -171,6 +171,8 @@ namespace ReaderCFDI.Loader
             int intentos = 1;
             int maxIntentos = 3;
             bool mostrarMensaje = true;
+            // Each file logs its own UUID: one that fails before its UUID is read logs none.
+            UUIDActive = string.Empty;
             while (intentos <= maxIntentos)
             {
                 try

@@ -152,18 +152,23 @@ namespace ImportCFDI.BusinessLayer
 
         /// <summary>
         /// Carga un lote con LoaderDataSet y escribe lo cargado. El duplicado por UUID se busca en
-        /// gMaestraSAT.UUIDSAT (o en el resumen de las fechas de settings).
+        /// gMaestraSAT.UUIDSAT (o en el resumen de las fechas de settings). El loader conserva los
+        /// XML que carga: se borran al confirmarse el lote; si no se confirma, pasan a la carpeta de
+        /// errores, como los que falla el loader.
         /// </summary>
         private string ImportBatch(List<string> files, LoaderSettingsDto settings)
         {
             StringBuilder log = new StringBuilder();
+            bool keepFiles = settings.KeepFiles, loading = false, committed = false;
             try
             {
+                settings.KeepFiles = true;
                 LoaderDataSet loader = new LoaderDataSet(ConnectionString, FillDocumentTableToImport);
                 loader.SetConfigImport(settings);
                 loader.SetLoaderQuery(ConnectionString, "gMaestraSAT", "UUIDSAT");
                 loader.InitConfig();
                 loader.ImportMessage = new ImportMessagesDto { Total = files.Count };
+                loading = true;
                 DataSet data = loader.Load(files);
 
                 // Los ya existentes no son error: el loader los trata como importados.
@@ -179,10 +184,28 @@ namespace ImportCFDI.BusinessLayer
                 {
                     WriteBatch(data, loader.GetDsAditionals(), loader.dtUUIDsExistentes);
                 }
+                committed = true;
             }
             catch (Exception ex)
             {
                 log.AppendLine(String.Format("ImportBatch: {0}", ex.Message));
+            }
+            finally
+            {
+                settings.KeepFiles = keepFiles;
+                foreach (string file in files.Where(x => loading && File.Exists(x)))
+                {
+                    if (!committed)
+                    {
+                        string target = Path.Combine(settings.FolderErrorsDefault, Path.GetFileName(file));
+                        if (File.Exists(target)) { File.Delete(target); }
+                        File.Move(file, target);
+                    }
+                    else if (!keepFiles)
+                    {
+                        File.Delete(file);
+                    }
+                }
             }
             Functions.Log(log.Length == 0 ? $"Lote importado: {files.Count} XML" : log.ToString(), $"Import-{ProjectId}");
             return log.ToString();

@@ -31,6 +31,14 @@ namespace LORVAVEX.MINETRA.Satelites.Guardata.Core.BusinessLayer
         private static CLS_ReportQuestionInfo Q(string name, string prompt, string type) => new CLS_ReportQuestionInfo { FilterName = name, FilterPrompt = prompt, FieldType = type, CompareOperator = "=", Obligatorio = true };
         private static readonly CLS_ReportQuestionInfo[] Fechas = { Q("@FECHA_INICIAL", "Fecha inicial", "FECHA"), Q("@FECHA_FINAL", "Fecha final", "FECHA") };
         private static readonly CLS_ReportQuestionInfo[] Anio = { Q("@ANIO", "Año", "NUMERO") };
+        /// <summary>The report's origin (CLIENTES, PROVEEDORES...): a read-only prompt whose default value is passed as @ORIGEN.</summary>
+        private static CLS_ReportQuestionInfo[] Con(CLS_ReportQuestionInfo[] q, string origen)
+        {
+            CLS_ReportQuestionInfo o = Q("@ORIGEN", "Origen", "TEXTO");
+            o.DefaultValue = origen;
+            o.SoloLectura = true;
+            return new List<CLS_ReportQuestionInfo>(q) { o }.ToArray();
+        }
         private static int Report(string name, string description, string sql, params CLS_ReportQuestionInfo[] q) => new CLS_ReportsDAL().GetOrCreateReport(name, sql, new List<CLS_ReportQuestionInfo>(q), description);
         private static string Between(CLS_gMaestraFieldNames m) => $"CAST(GM.{m.FechaFacturacion} AS DATE) BETWEEN @FECHA_INICIAL AND @FECHA_FINAL";
         private static string Join(CLS_gMaestraFieldNames m, CLS_gComprobanteFieldNames c) => $"[{T(m.BookName)}] GM INNER JOIN [{T(c.BookName)}] C ON C.{c.IdMaestra} = GM.NUM_DOC AND C.NUM_DOC > 0";
@@ -59,17 +67,17 @@ namespace LORVAVEX.MINETRA.Satelites.Guardata.Core.BusinessLayer
                       $"SELECT GM.{m.UUID}, GM.{m.RFCReceptor}, GM.{m.RazonSocialReceptor}, R.{r.FechaPago}, R.{r.TotalPercepciones}, R.{r.TotalDeducciones} FROM [{T(m.BookName)}] GM " +
                       $"INNER JOIN [{T(r.BookName)}] R ON R.{r.IdMaestra} = GM.NUM_DOC AND R.NUM_DOC > 0 WHERE GM.NUM_DOC > 0 AND {Between(m)}", Fechas);
 
-        private static string Pagos(CLS_gMaestraFieldNames m, CLS_PagoFieldsName p, CLS_DoctoRelacionadoFieldsName d, string origen)
+        private static string Pagos(CLS_gMaestraFieldNames m, CLS_PagoFieldsName p, CLS_DoctoRelacionadoFieldsName d)
             => $"FROM [{T(m.BookName)}] GM INNER JOIN [{T(p.BookName)}] P ON P.{p.IdMaestra} = GM.NUM_DOC AND P.NUM_DOC > 0 INNER JOIN [{T(d.BookName)}] D ON D.{d.OperacionId} = P.{p.OperacionId} AND D.NUM_DOC > 0 " +
-               $"WHERE GM.NUM_DOC > 0 AND GM.{m.Origen} = '{origen.Replace("'", "''")}' AND CAST(P.{p.FechaPago} AS DATE) BETWEEN @FECHA_INICIAL AND @FECHA_FINAL";
+               $"WHERE GM.NUM_DOC > 0 AND GM.{m.Origen} = @ORIGEN AND CAST(P.{p.FechaPago} AS DATE) BETWEEN @FECHA_INICIAL AND @FECHA_FINAL";
 
         public int GetOrCreateGenericPagosProveedoresClientes(int id, string origen, CLS_gMaestraFieldNames m, CLS_PagoFieldsName p, CLS_DoctoRelacionadoFieldsName d)
             => Report(Name(id, "Pagos" + origen), "Pagos de " + origen,
-                      $"SELECT GM.{m.UUID}, GM.{m.RFCEmisor}, GM.{m.RFCReceptor}, P.{p.FechaPago}, P.{p.Monto}, D.{d.IdDocumento}, D.{d.NumParcialidad}, D.{d.ImpPagado}, D.{d.ImpSaldoInsoluto} " + Pagos(m, p, d, origen), Fechas);
+                      $"SELECT GM.{m.UUID}, GM.{m.RFCEmisor}, GM.{m.RFCReceptor}, P.{p.FechaPago}, P.{p.Monto}, D.{d.IdDocumento}, D.{d.NumParcialidad}, D.{d.ImpPagado}, D.{d.ImpSaldoInsoluto} " + Pagos(m, p, d), Con(Fechas, origen));
 
         public int GetOrCreateGenericFacturasPagosProveedoresClientes(int id, string origen, CLS_gMaestraFieldNames m, CLS_PagoFieldsName p, CLS_DoctoRelacionadoFieldsName d)
             => Report(Name(id, "FacturasPagos" + origen), "Facturas pagadas de " + origen,
-                      $"SELECT D.{d.IdDocumento}, SUM(D.{d.ImpPagado}) PAGADO, MIN(D.{d.ImpSaldoInsoluto}) SALDO " + Pagos(m, p, d, origen) + $" GROUP BY D.{d.IdDocumento}", Fechas);
+                      $"SELECT D.{d.IdDocumento}, SUM(D.{d.ImpPagado}) PAGADO, MIN(D.{d.ImpSaldoInsoluto}) SALDO " + Pagos(m, p, d) + $" GROUP BY D.{d.IdDocumento}", Con(Fechas, origen));
 
         public int GerCreateGenericComprobantes(int id, CLS_gMaestraFieldNames m, CLS_gComprobanteFieldNames c)
             => Report(Name(id, "Comprobantes"), "Comprobantes con su encabezado",
@@ -105,7 +113,7 @@ namespace LORVAVEX.MINETRA.Satelites.Guardata.Core.BusinessLayer
 
         private int Anual(int id, string name, string description, CLS_gMaestraFieldNames m, CLS_gComprobanteFieldNames c, string origen)
             => Report(Name(id, name), description, $"SELECT GM.{m.Mes}, COUNT(*) COMPROBANTES, SUM(GM.{m.Subtotal}) SUBTOTAL, SUM(GM.{m.Iva}) IVA, SUM(GM.{m.Total}) TOTAL FROM {Join(m, c)} " +
-                      $"WHERE GM.NUM_DOC > 0 AND GM.{m.Origen} = '{origen}' AND GM.{m.Anio} = @ANIO GROUP BY GM.{m.Mes} ORDER BY GM.{m.Mes}", Anio);
+                      $"WHERE GM.NUM_DOC > 0 AND GM.{m.Origen} = @ORIGEN AND GM.{m.Anio} = @ANIO GROUP BY GM.{m.Mes} ORDER BY GM.{m.Mes}", Con(Anio, origen));
 
         public int GetOrCreateGetReporteVentasAnualGeneric(int id, CLS_gMaestraFieldNames m, CLS_gComprobanteFieldNames c) => Anual(id, "VentasAnual", "Ventas por mes del año", m, c, "CLIENTES");
 

@@ -104,9 +104,17 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.Complementos.Divis
             try
             {
                 List<long> ids = numDocs.Select(n => Convert.ToInt64(Convert.ToDecimal(n))).ToList();
-                if (ids.Count == 0) return new List<string>();
-                DataTable dt = SqlHelper.ExecuteDatatable($"SELECT IdOperacion FROM [{Table(BookName)}] WHERE IdOperacion IN ({string.Join(",", ids)})", ConnectionString);
-                return dt.AsEnumerable().Select(r => r[0].ToString()).ToList();
+                List<string> existentes = new List<string>();
+                // Un comando admite 2100 parámetros: los NUM_DOC van de 2000 en 2000.
+                for (int i = 0; i < ids.Count; i += 2000)
+                {
+                    List<long> lote = ids.Skip(i).Take(2000).ToList();
+                    System.Collections.Hashtable parameters = new System.Collections.Hashtable();
+                    for (int j = 0; j < lote.Count; j++) parameters.Add("@ID" + j, lote[j]);
+                    DataTable dt = SqlHelper.ExecuteDatatable($"SELECT IdOperacion FROM [{Table(BookName)}] WHERE IdOperacion IN ({string.Join(",", Enumerable.Range(0, lote.Count).Select(j => "@ID" + j))})", parameters, ConnectionString, 30);
+                    existentes.AddRange(dt.AsEnumerable().Select(r => r[0].ToString()));
+                }
+                return existentes;
             }
             catch (Exception ex)
             {
