@@ -418,8 +418,8 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.Complementos.D
                     throw new Exception("Error al cargar el XML: " + ex.Message);
                 }
 
-                // Returns the root only when its own name contains "Addenda" and it has children;
-                // any other document yields null.
+                // Returns the first child of the root whose name contains "Addenda" and that has
+                // children; any other document yields null.
                 if (oXmlDoc != null && oXmlDoc.DocumentElement != null)
                 {
                     System.Xml.XmlNode node = oXmlDoc.DocumentElement;
@@ -428,13 +428,13 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.Complementos.D
                     if (node != null && node.ChildNodes != null && node.ChildNodes.Count > 0)
                     {
 
-                        foreach (System.Xml.XmlNode docNode in oXmlDoc.ChildNodes)
+                        foreach (System.Xml.XmlNode docNode in node.ChildNodes)
                         {
-                            //root del documento
-                            if (node.Name.Contains("Addenda"))
+                            //hijos del root del documento
+                            if (docNode.Name.Contains("Addenda"))
                             {
-                                if (node.HasChildNodes)
-                                    return node;
+                                if (docNode.HasChildNodes)
+                                    return docNode;
 
                             }
                         }
