@@ -4,6 +4,7 @@ using LORVAVEX.PROCNASA.DataAccess;
 using System;
 using System.Data;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 
 namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.Complementos.Pagos
@@ -56,8 +57,9 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.Complementos.P
                     SPName = SPName.Replace("@MES", SqlNumber(Mes));
                     // Flags are upper-cased and single quotes doubled so the value stays one
                     // quoted SQL string literal.
-                    SPName = SPName.Replace("@PORFECHAPAGO", "'" + porfechapago.ToUpper().Replace("'", "''") + "'");
-                    SPName = SPName.Replace("@VERCANCELADOS", "'" + vercancelados.ToUpper().Replace("'", "''") + "'");
+                    string porFechaPagoSql = "'" + porfechapago.ToUpper().Replace("'", "''") + "'";
+                    string verCanceladosSql = "'" + vercancelados.ToUpper().Replace("'", "''") + "'";
+                    SPName = Regex.Replace(SPName, "@PORFECHAPAGO|@VERCANCELADOS", m => m.Value == "@PORFECHAPAGO" ? porFechaPagoSql : verCanceladosSql);
                     result = SqlHelper.ExecuteDatatable(SPName, this.ConnectionString);
                 }
                 else
@@ -72,8 +74,9 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.Complementos.P
                     };
                     SPName2 = SPName2.Replace("@AN_ACT", SqlNumber(Anio));
                     SPName2 = SPName2.Replace("@MES", SqlNumber(Mes));
-                    SPName2 = SPName2.Replace("@PORFECHAPAGO", "'" + porfechapago.ToUpper().Replace("'", "''") + "'");
-                    SPName2 = SPName2.Replace("@VERCANCELADOS", "'" + vercancelados.ToUpper().Replace("'", "''") + "'");
+                    string porFechaPagoSql = "'" + porfechapago.ToUpper().Replace("'", "''") + "'";
+                    string verCanceladosSql = "'" + vercancelados.ToUpper().Replace("'", "''") + "'";
+                    SPName2 = Regex.Replace(SPName2, "@PORFECHAPAGO|@VERCANCELADOS", m => m.Value == "@PORFECHAPAGO" ? porFechaPagoSql : verCanceladosSql);
                     result2 = SqlHelper.ExecuteDatatable(SPName2, this.ConnectionString);
                     result = result2;
                 }
