@@ -195,7 +195,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
                             sSQLDuplicity = $@"
                             SELECT COUNT(*) AS isOk FROM dbRibbonConfiguration WHERE MenuOptionId = {idm_toremove}";
                             int isOk = (int)PROCNASA.DataAccess.SqlHelper.ExecuteScalar(sSQLDuplicity, PROCNASA.GLOBAL.CONFIG.EstuderConnectionString);
-                            if (isOk == 0)
+                            if (isOk == 0 && idm_tokeep != idm_toremove)
                             {
                                 sSQLDuplicity = $"DELETE FROM DBNIVMEN00 WHERE ID = {idm_toremove};";
                                 PROCNASA.DataAccess.SqlHelper.ExecuteNonQuery(sSQLDuplicity, PROCNASA.GLOBAL.CONFIG.EstuderConnectionString);
@@ -276,14 +276,15 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
                         {
                             string sDPF = drHeaderDuplicy["Description"].ToString();
 
-                            // This query has no ItemType or ID filter, so rows other than headers
-                            // with the same description are returned as well. Rows 0 and 1 are
-                            // merged in the order the server returns them.
+                            // This query has no ID filter, but only header rows with the same
+                            // description are returned. Rows 0 and 1 are merged in the order the
+                            // server returns them.
                             sSQLDuplicity = $@"
                             SELECT Id 
                             FROM dbRibbonConfiguration 
                             WHERE [Description] = '{EscapeSql(sDPF)}' 
-                            AND ProgramCode = '{EscapeSql(ProgramCode)}'";
+                            AND ProgramCode = '{EscapeSql(ProgramCode)}'
+                            AND ItemType = 2";
 
                             DataTable dtHeaderDuplicate = PROCNASA.DataAccess.SqlHelper.ExecuteDatatable(sSQLDuplicity, PROCNASA.GLOBAL.CONFIG.EstuderConnectionString);
 
