@@ -1857,16 +1857,22 @@ namespace ConnectorSATCore.BusinessLayer
             // connection in the process. It accepts a server certificate only when there are no
             // policy errors.
             ServicePointManager.ServerCertificateValidationCallback = (RemoteCertificateValidationCallback)((s, certificate, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None);
-            // MachineKeySet together with PersistKeySet stores the private key in the machine key
-            // store and keeps it there after this object is released.
-            var certx509 = new X509Certificate2(FileName, Pass, X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet);
+            // MachineKeySet stores the private key in the machine key store only while this object
+            // is held; it is released once the token has been obtained.
+            var certx509 = new X509Certificate2(FileName, Pass, X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable);
+            try
+            {
+                autenticacion.ClientCredentials.ClientCertificate.Certificate = certx509;
 
-            autenticacion.ClientCredentials.ClientCertificate.Certificate = certx509;
-
-            // Autentica returns the token text that the other calls place in "WRAP
-            // access_token=\"...\"".
-            string str = autenticacion.Autentica();
-            return str;
+                // Autentica returns the token text that the other calls place in "WRAP
+                // access_token=\"...\"".
+                string str = autenticacion.Autentica();
+                return str;
+            }
+            finally
+            {
+                certx509.Reset();
+            }
         }
         #endregion
 
