@@ -104,7 +104,9 @@ namespace ConnectorSATCore.BusinessLayer
         /// </summary>
         WSHttpBinding SetBinding(string binding_name)
         {
-            WSHttpBinding NewWSHttpBinding = new WSHttpBinding() { Name = binding_name };
+            WSHttpBinding NewWSHttpBinding = new WSHttpBinding();
+            if (!string.IsNullOrEmpty(binding_name))
+                NewWSHttpBinding.Name = binding_name;
             NewWSHttpBinding.Security.Mode = SecurityMode.TransportWithMessageCredential;
             NewWSHttpBinding.Security.Transport.ClientCredentialType = HttpClientCredentialType.None;
             NewWSHttpBinding.Security.Message.ClientCredentialType = MessageCredentialType.UserName;
