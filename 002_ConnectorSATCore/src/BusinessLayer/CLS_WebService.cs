@@ -542,23 +542,23 @@ namespace ConnectorSATCore.BusinessLayer
 
                     // Each part goes on its own line. The placeholders are later replaced by plain
                     // string substitution in GetRequestXml.
-                    Template.AppendLine("<?xml version=1.0 encoding=utf-8?>");
+                    Template.AppendLine("<?xml version=\"1.0\" encoding=\"utf-8\"?>");
 
                     switch (SoapVersion)
                     {
                         case eSoapVersion.Soap11:
-                            Template.AppendLine("<soap:Envelope xmlns:xsi=http://www.w3.org/2001/XMLSchema-instance xmlns:xsd=http://www.w3.org/2001/XMLSchema xmlns:soap=http://schemas.xmlsoap.org/soap/envelope/>");
+                            Template.AppendLine("<soap:Envelope xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\" xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\">");
 
                             if (UseHeader)
                             {
                                 Template.AppendLine("    <soap:Header>");
-                                Template.AppendLine("        <HEADER_NAME xmlns=NAME_SPACE>");
+                                Template.AppendLine("        <HEADER_NAME xmlns=\"NAME_SPACE\">");
                                 Template.AppendLine("            HEADER_CONTENT");
                                 Template.AppendLine("        </HEADER_NAME>");
                                 Template.AppendLine("    </soap:Header>");
                             }
                             Template.AppendLine("    <soap:Body>");
-                            Template.AppendLine("        <METHOD_NAME xmlns=NAME_SPACE>");
+                            Template.AppendLine("        <METHOD_NAME xmlns=\"NAME_SPACE\">");
                             Template.AppendLine("            BODY_CONTENT");
                             Template.AppendLine("        </METHOD_NAME>");
                             Template.AppendLine("    </soap:Body>");
@@ -566,18 +566,18 @@ namespace ConnectorSATCore.BusinessLayer
 
                             break;
                         case eSoapVersion.Soap12:
-                            Template.AppendLine("<soap12:Envelope xmlns:xsi=http://www.w3.org/2001/XMLSchema-instance xmlns:xsd=http://www.w3.org/2001/XMLSchema xmlns:soap12=http://www.w3.org/2003/05/soap-envelope>");
+                            Template.AppendLine("<soap12:Envelope xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\" xmlns:soap12=\"http://www.w3.org/2003/05/soap-envelope\">");
 
                             if (UseHeader)
                             {
                                 Template.AppendLine("    <soap12:Header>");
-                                Template.AppendLine("        <HEADER_NAME xmlns=NAME_SPACE>");
+                                Template.AppendLine("        <HEADER_NAME xmlns=\"NAME_SPACE\">");
                                 Template.AppendLine("            HEADER_CONTENT");
                                 Template.AppendLine("        </HEADER_NAME>");
                                 Template.AppendLine("    </soap12:Header>");
                             }
                             Template.AppendLine("    <soap12:Body>");
-                            Template.AppendLine("        <METHOD_NAME xmlns=NAME_SPACE>");
+                            Template.AppendLine("        <METHOD_NAME xmlns=\"NAME_SPACE\">");
                             Template.AppendLine("            BODY_CONTENT");
                             Template.AppendLine("        </METHOD_NAME>");
                             Template.AppendLine("    </soap12:Body>");
