@@ -40,8 +40,8 @@ namespace NorlaTix
 
         private Stream GetFileDataFromDB(Filter filter)
         {
-            var dt = (byte[])SqlHelper.ExecuteScalar($"SELECT FileData FROM [{filter.FolderOrTable}] WHERE Id = {filter.NumericId}", _dbConnectionString);
-            return new MemoryStream(dt);
+            var dt = SqlHelper.ExecuteScalar($"SELECT FileData FROM [{filter.FolderOrTable}] WHERE Id = {filter.NumericId}", _dbConnectionString) as byte[];
+            return dt == null ? null : new MemoryStream(dt);
         }
 
         public void SaveDocument(Document document)
