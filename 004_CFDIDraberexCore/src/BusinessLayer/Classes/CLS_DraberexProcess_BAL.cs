@@ -69,6 +69,7 @@ namespace CFDI.Draberex.Core.BusinessLayer.Classes
                 var executing = false; // Para que no se ejecute más de una vez
 
                 var exit = false;
+                Task draberexTask = null;
 
                 try
                 {
@@ -91,7 +92,7 @@ namespace CFDI.Draberex.Core.BusinessLayer.Classes
                             // the limit has already passed. Once it is running, it stops only at
                             // the ThrowIfCancellationRequested checks inside
                             // ExecuteDraberexProcess.
-                            Task.Factory.StartNew(() =>
+                            draberexTask = Task.Factory.StartNew(() =>
                             {
                                 ExecuteDraberexProcess(startDate, endDate, companyRfc);
                                 exit = true;
@@ -107,6 +108,16 @@ namespace CFDI.Draberex.Core.BusinessLayer.Classes
                 }
                 finally
                 {
+                    // The background task is awaited so it has stopped before the shared results
+                    // and this run's logs are used below.
+                    try
+                    {
+                        draberexTask?.Wait();
+                    }
+                    catch (AggregateException)
+                    {
+                    }
+
                     // This is the timeout path. If missing invoices were not already validated
                     // successfully, validation runs here so the missing-invoice notification is
                     // still sent. Otherwise a data error notification is sent instead.
