@@ -279,10 +279,8 @@ namespace CFDI.Draberex.Core.BusinessLayer.Classes
                     var _project = consoftLicenseService.GetProject(Convert.ToInt32(projectId));
                     if (_project == null)
                     {
-                        MessageBox.Show(string.Format("No fue posible encontrar al proyecto [{0}] especificado en el Projects.sys", projectId));
-                        // An unknown project shows a dialog and ends the whole process with exit
-                        // code 0, so the caller gets no Response.
-                        Environment.Exit(0);
+                        // An unknown project is thrown so the caller gets a failed Response.
+                        throw new Exception(string.Format("No fue posible encontrar al proyecto [{0}] especificado en el Projects.sys", projectId));
                     }
 
 
@@ -372,12 +370,11 @@ namespace CFDI.Draberex.Core.BusinessLayer.Classes
 
 
 
-            // The connection is checked again with the new project settings, and failing it ends
-            // the process just as an unknown project does.
+            // The connection is checked again with the new project settings, and failing it throws
+            // just as an unknown project does.
             if (!LORVAVEX.PROCNASA.DataAccess.SqlHelper.VerifyDatabaseConnection(LORVAVEXProcnasaGLB.CONFIG.SystemConnectionString))
             {
-                MessageBox.Show(string.Format("No fue posible contectarse al proyecto especificado: {0}", projectId));
-                Environment.Exit(0);
+                throw new Exception(string.Format("No fue posible contectarse al proyecto especificado: {0}", projectId));
             }
         }
 
