@@ -85,9 +85,9 @@ namespace CFDI.Draberex.Core.BusinessLayer.Notifications
         /// <param name="jsonList"></param>
         private void CreateNotification(CLS_Notificacion_Info notificationInfo, List<LORVAVEX.MINETRA.CoreFoundation.Common.BusinessLayer.CLS_Notifications_BAL.CLS_Field_Info> jsonList)
         {
-            // The receiver group code is "Notificaciones_" followed by the client name exactly as
-            // configured.
-            CreateNotification(notificationInfo, jsonList, "Notificaciones_" + Configuration.ClientName);
+            // The receiver group code is "Notificaciones_" followed by the upper-cased client
+            // name.
+            CreateNotification(notificationInfo, jsonList, "Notificaciones_" + Configuration.ClientName.ToUpper());
         }
 
         /// <summary>
