@@ -143,6 +143,8 @@ namespace CFDI.Draberex.Core.BusinessLayer.Notifications
                 if (emails == null)
                     return;
 
+                List<string> _baseEmails = new List<string>(emails);
+
                 // The returned DataSet is expected to hold a "Notificaciones" table and a
                 // "Destinatarios" table. Recipients are matched to a notification through
                 // NotificationCode.
@@ -218,16 +220,17 @@ namespace CFDI.Draberex.Core.BusinessLayer.Notifications
                     {
                         //La plantilla no existe salir
                         if (_email_template == null)
-                            return;
+                            continue;
 
                         try
                         {
-                            // The recipients are added to the same list object that was passed in,
-                            // and the list is reused for every notification in the loop. Addresses
-                            // gathered for one notification therefore stay in place for the ones
-                            // that follow.
+                            // The recipients are added to a copy of the list that was passed in,
+                            // made again for every notification in the loop, so addresses
+                            // gathered for one notification do not carry over to the ones that
+                            // follow.
                             if (addReceivers)
                             {
+                                emails = new List<string>(_baseEmails);
                                 if (emails == null)
                                     emails = new List<string>();
 
