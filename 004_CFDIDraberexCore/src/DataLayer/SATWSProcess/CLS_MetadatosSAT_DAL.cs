@@ -431,10 +431,8 @@ namespace CFDI.Draberex.Core.DataLayer.SATWSProcess
                 sql.AppendLine("EstatusSAT = 'Cancelado', ");
                 sql.AppendLine(String.Format("FHA_CAMBIO = '{0:yyyy-MM-dd HH:mm:ss}', ", now));
                 sql.AppendLine("ULTIMOUSR = '" + EscapeSqlValue(lastUser) + "' ");
-                // The LIKE with wildcards on both sides matches any UUIDSAT that contains the
-                // given text, not only an exact match. An empty uuid matches every row that is not
-                // yet cancelled.
-                sql.AppendLine("WHERE UUIDSAT LIKE '%" + EscapeSqlValue(uuid) + "%'");
+                // Only an exact UUIDSAT match is updated.
+                sql.AppendLine("WHERE UUIDSAT = '" + EscapeSqlValue(uuid) + "'");
                 // Rows already cancelled are skipped, so a repeated call leaves
                 // FechaCambioEstatusSAT and FHA_CAMBIO as they were and returns 0 for them.
                 sql.AppendLine("AND CanceladoSAT != 1");
@@ -463,7 +461,7 @@ namespace CFDI.Draberex.Core.DataLayer.SATWSProcess
                 sql.AppendLine("Estatus = 0, ");
                 sql.AppendLine(String.Format("FHA_CAMBIO = '{0:yyyy-MM-dd HH:mm:ss}', ", now));
                 sql.AppendLine("ULTIMOUSR = '" + EscapeSqlValue(lastUser) + "' ");
-                // Only an exact UUID match is updated here, unlike the LIKE used on gMaestraSAT.
+                // Only an exact UUID match is updated here, as on gMaestraSAT.
                 sql.AppendLine("WHERE UUID = '" + EscapeSqlValue(uuid) + "'");
                 sql.AppendLine("AND");
                 // Estatus 0 marks a cancelled metadata record, the same value the cancelled-list
@@ -480,16 +478,15 @@ namespace CFDI.Draberex.Core.DataLayer.SATWSProcess
         {
             try
             {
-                // Each UUID becomes one ('value') row of a VALUES list. If the table is empty, the
-                // list is empty and the INSERT is not valid SQL, so the call fails. SQL Server
-                // also accepts at most 1000 row constructors in one VALUES clause, so larger
-                // tables fail too.
+                // Each UUID becomes one ('value') row of a VALUES list, read as a derived table so
+                // the 1000-row limit of INSERT ... VALUES does not apply. An empty table skips the
+                // INSERT, so the join returns no rows.
                 var uuids = string.Join(",", MetadataCanceledWS.AsEnumerable().Select(row => $"('{EscapeSqlValue(row["UUID"].ToString().Trim())}')"));
 
                 // Construir el bloque VALUES como parte de la consulta SQL
                 StringBuilder sql = new StringBuilder();
                 sql.AppendLine("DECLARE @UUIDs TABLE (UUID NVARCHAR(MAX));");
-                sql.AppendLine($"INSERT INTO @UUIDs (UUID) VALUES {uuids};");
+                if (uuids.Length > 0) sql.AppendLine($"INSERT INTO @UUIDs (UUID) SELECT UUID FROM (VALUES {uuids}) AS v(UUID);");
                 sql.AppendLine("SELECT");
                 sql.AppendLine("m.UUID, ");
                 sql.AppendLine("m.Estatus, ");
@@ -512,14 +509,14 @@ namespace CFDI.Draberex.Core.DataLayer.SATWSProcess
         {
             try
             {
-                // The same VALUES list is built as in the emitted query, with the same limits on
+                // The same VALUES list is built as in the emitted query, with the same handling of
                 // an empty or large table.
                 var uuids = string.Join(",", MetadataCanceledWS.AsEnumerable().Select(row => $"('{EscapeSqlValue(row["UUID"].ToString().Trim())}')"));
 
                 // Construir el bloque VALUES como parte de la consulta SQL
                 StringBuilder sql = new StringBuilder();
                 sql.AppendLine("DECLARE @UUIDs TABLE (UUID NVARCHAR(MAX));");
-                sql.AppendLine($"INSERT INTO @UUIDs (UUID) VALUES {uuids};");
+                if (uuids.Length > 0) sql.AppendLine($"INSERT INTO @UUIDs (UUID) SELECT UUID FROM (VALUES {uuids}) AS v(UUID);");
                 sql.AppendLine("SELECT");
                 sql.AppendLine("m.UUID, ");
                 sql.AppendLine("m.Estatus, ");
@@ -544,14 +541,13 @@ namespace CFDI.Draberex.Core.DataLayer.SATWSProcess
         {
             try
             {
-                // The same VALUES list is built; an empty or oversized UUID table makes the batch
-                // fail.
+                // The same VALUES list is built and inserted as in the metadata queries.
                 var uuids = string.Join(",", MetadataCanceledWS.AsEnumerable().Select(row => $"('{EscapeSqlValue(row["UUID"].ToString().Trim())}')"));
 
                 // Construir el bloque VALUES como parte de la consulta SQL
                 StringBuilder sql = new StringBuilder();
                 sql.AppendLine("DECLARE @UUIDs TABLE (UUID NVARCHAR(MAX));");
-                sql.AppendLine($"INSERT INTO @UUIDs (UUID) VALUES {uuids};");
+                if (uuids.Length > 0) sql.AppendLine($"INSERT INTO @UUIDs (UUID) SELECT UUID FROM (VALUES {uuids}) AS v(UUID);");
                 sql.AppendLine("SELECT g.UUIDSAT, g.CanceladoSAT, g.FechaCancelacionSAT FROM gMaestraSAT g");
                 sql.AppendLine("INNER JOIN @UUIDs u ON g.UUIDSAT = u.UUID");
                 sql.AppendLine("WHERE");
@@ -567,14 +563,13 @@ namespace CFDI.Draberex.Core.DataLayer.SATWSProcess
         {
             try
             {
-                // The same VALUES list is built; an empty or oversized UUID table makes the batch
-                // fail.
+                // The same VALUES list is built and inserted as in the metadata queries.
                 var uuids = string.Join(",", MetadataCanceledWS.AsEnumerable().Select(row => $"('{EscapeSqlValue(row["UUID"].ToString().Trim())}')"));
 
                 // Construir el bloque VALUES como parte de la consulta SQL
                 StringBuilder sql = new StringBuilder();
                 sql.AppendLine("DECLARE @UUIDs TABLE (UUID NVARCHAR(MAX));");
-                sql.AppendLine($"INSERT INTO @UUIDs (UUID) VALUES {uuids};");
+                if (uuids.Length > 0) sql.AppendLine($"INSERT INTO @UUIDs (UUID) SELECT UUID FROM (VALUES {uuids}) AS v(UUID);");
                 sql.AppendLine("SELECT g.UUIDSAT, g.CanceladoSAT, g.FechaCancelacionSAT FROM gMaestraSAT g");
                 sql.AppendLine("INNER JOIN @UUIDs u ON g.UUIDSAT = u.UUID");
                 sql.AppendLine("WHERE");
