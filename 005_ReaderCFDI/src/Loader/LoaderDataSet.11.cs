@@ -466,8 +466,8 @@ namespace ReaderCFDI.Loader
                     dt.TableName = string.Format("gRecibos{0}", i);
                     #region subcontratacion
                     // Row order in the table follows the order of the blocks below:
-                    // subcontracting, deductions, then each percepción followed by its H, J and S
-                    // rows, then other payments and disabilities.
+                    // subcontracting, deductions, then each percepción followed by its H rows (the
+                    // first one also by the J and S rows), then other payments and disabilities.
                     if (item.Receptor.SubContrataciones != null)
                     {
                         foreach (CFDlibSerializer.Entities.Nomina12.SubContratacionEntity sub in item.Receptor.SubContrataciones)
@@ -561,9 +561,9 @@ namespace ReaderCFDI.Loader
                                 }
 
                                 // This block sits inside the per-percepción loop, so the J row is
-                                // emitted once for every Percepcion. With 3 percepciones and one
-                                // JubilacionPensionRetiro, the table gets 3 identical J rows.
-                                if (item.Percepciones.JubilacionPensionRetiro != null)
+                                // emitted only alongside the first Percepcion. With 3 percepciones
+                                // and one JubilacionPensionRetiro, the table gets one J row.
+                                if (item.Percepciones.JubilacionPensionRetiro != null && ReferenceEquals(per, item.Percepciones.Percepciones.First()))
                                 {
                                     DataRow dr2 = dt.NewRow();
                                     dr2 = FillRowInfoNomina12(Comprobante, item, dt.NewRow(), UUID);
@@ -577,9 +577,9 @@ namespace ReaderCFDI.Loader
                                     dt.Rows.Add(dr2);
                                 }
 
-                                // Like the J block above, this runs once per Percepcion. The S row
-                                // therefore repeats as many times as there are percepciones.
-                                if (item.Percepciones.SeparacionIndemnizacion != null)
+                                // Like the J block above, this runs only for the first Percepcion.
+                                // The S row therefore appears once.
+                                if (item.Percepciones.SeparacionIndemnizacion != null && ReferenceEquals(per, item.Percepciones.Percepciones.First()))
                                 {
                                     DataRow dr2 = dt.NewRow();
                                     dr2 = FillRowInfoNomina12(Comprobante, item, dt.NewRow(), UUID);
