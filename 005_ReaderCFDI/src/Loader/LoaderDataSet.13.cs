@@ -164,7 +164,7 @@ namespace ReaderCFDI.Loader
 							}
 							if (Ds.Tables.Contains("SubsidioAlEmpleo"))
 							{
-								foreach (DataRow row4 in Ds.Tables["SubsidioAlEmpleo"].Rows)
+								foreach (DataRow row4 in ChildRowsOfOtroPago(row3, Ds.Tables["SubsidioAlEmpleo"]))
 								{
 									SubsidioAlEmpleoEntity subsidioAlEmpleoEntity = new SubsidioAlEmpleoEntity();
 									if (Ds.Tables["SubsidioAlEmpleo"].Columns.Contains("SubsidioCausado") && row4["SubsidioCausado"] != DBNull.Value)
@@ -176,7 +176,7 @@ namespace ReaderCFDI.Loader
 							}
 							if (Ds.Tables.Contains("CompensacionSaldosAFavor"))
 							{
-								foreach (DataRow row5 in Ds.Tables["CompensacionSaldosAFavor"].Rows)
+								foreach (DataRow row5 in ChildRowsOfOtroPago(row3, Ds.Tables["CompensacionSaldosAFavor"]))
 								{
 									CompensacionSaldosAFavorEntity compensacionSaldosAFavorEntity = new CompensacionSaldosAFavorEntity();
 									if (Ds.Tables["CompensacionSaldosAFavor"].Columns.Contains("SaldoAFavor") && row5["SaldoAFavor"] != DBNull.Value)
@@ -552,6 +552,22 @@ namespace ReaderCFDI.Loader
 				// to catch on.
 				throw new Exception(ex.Message + "\n" + ex.StackTrace);
 			}
+		}
+
+		/// <summary>
+		/// Returns the rows of the child table that belong to the given parent row. When no
+		/// relation links the two tables, all rows of the child table are returned.
+		/// </summary>
+		private static DataRow[] ChildRowsOfOtroPago(DataRow parent, DataTable child)
+		{
+			foreach (DataRelation relation in child.ParentRelations)
+			{
+				if (relation.ParentTable == parent.Table)
+				{
+					return parent.GetChildRows(relation);
+				}
+			}
+			return child.Select();
 		}
 	}
 }
