@@ -241,11 +241,10 @@ namespace ReaderCFDI.Loader
 
                             if (Ds.Tables.Contains("SubsidioAlEmpleo"))
                             {
-                                // SubsidioAlEmpleo rows are read from the whole dataset table, not
-                                // matched to the current OtroPago. Each row replaces the one
-                                // before it, so every OtroPago ends up with an object built from
-                                // the last row.
-                                foreach (DataRow item2 in Ds.Tables["SubsidioAlEmpleo"].Rows)
+                                // Only the SubsidioAlEmpleo rows nested in the current OtroPago
+                                // are read. Each row replaces the one before it, so the object is
+                                // built from the last of them.
+                                foreach (DataRow item2 in ChildRowsOfOtroPago(item, Ds.Tables["SubsidioAlEmpleo"]))
                                 {
                                     CFDlibSerializer.Entities.Nomina12.SubsidioAlEmpleoEntity subsidio = new CFDlibSerializer.Entities.Nomina12.SubsidioAlEmpleoEntity();
                                     if (Ds.Tables["SubsidioAlEmpleo"].Columns.Contains("SubsidioCausado"))
@@ -262,9 +261,9 @@ namespace ReaderCFDI.Loader
 
                             if (Ds.Tables.Contains("CompensacionSaldosAFavor"))
                             {
-                                // Same as above: when the table has several rows, each OtroPago
-                                // keeps the one built from the last row.
-                                foreach (DataRow item2 in Ds.Tables["CompensacionSaldosAFavor"].Rows)
+                                // Same as above: only rows nested in the current OtroPago are
+                                // read, and the last of them is kept.
+                                foreach (DataRow item2 in ChildRowsOfOtroPago(item, Ds.Tables["CompensacionSaldosAFavor"]))
                                 {
                                     CFDlibSerializer.Entities.Nomina12.CompensacionSaldosAFavorEntity subsidio = new CFDlibSerializer.Entities.Nomina12.CompensacionSaldosAFavorEntity();
                                     if (Ds.Tables["CompensacionSaldosAFavor"].Columns.Contains("SaldoAFavor"))
