@@ -276,7 +276,7 @@ namespace ReaderCFDI.Loader
 
                             if (Ds.Tables.Contains("SubsidioAlEmpleo"))
                             {
-                                foreach (DataRow subsidioR in Ds.Tables["SubsidioAlEmpleo"].Rows)
+                                foreach (DataRow subsidioR in ChildRowsOfOtroPago(item, Ds.Tables["SubsidioAlEmpleo"]))
                                 {
                                     SubsidioAlEmpleoEntity subsdioEmpleo = new SubsidioAlEmpleoEntity();
                                     if (Ds.Tables["SubsidioAlEmpleo"].Columns.Contains("SubsidioCausado") && subsidioR["SubsidioCausado"] != DBNull.Value)
@@ -291,7 +291,7 @@ namespace ReaderCFDI.Loader
 
                             if (Ds.Tables.Contains("CompensacionSaldosAFavor"))
                             {
-                                foreach (DataRow compensacionR in Ds.Tables["CompensacionSaldosAFavor"].Rows)
+                                foreach (DataRow compensacionR in ChildRowsOfOtroPago(item, Ds.Tables["CompensacionSaldosAFavor"]))
                                 {
                                     CompensacionSaldosAFavorEntity compensacion = new CompensacionSaldosAFavorEntity();
                                     if (Ds.Tables["CompensacionSaldosAFavor"].Columns.Contains("SaldoAFavor") && compensacionR["SaldoAFavor"] != DBNull.Value)
