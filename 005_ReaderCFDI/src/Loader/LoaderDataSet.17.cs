@@ -261,10 +261,8 @@ namespace ReaderCFDI.Loader
                     {
 
 
-                        // The count is passed as the starting NUM_DOC, but CopyRow uses it only
-                        // when it is above zero. On an empty table the copies keep the source
-                        // NUM_DOC.
-                        int IDCF = data.Tables["ComplementosPagosTotales"].Rows.Count;
+                        // The next NUM_DOC after the table's rows is the copies' first one.
+                        int IDCF = data.Tables["ComplementosPagosTotales"].Rows.Count + 1;
                         ComplementosPagosTotales.Add("OperacionId", nIdMaestra.ToString());
                         CopyRow("ComplementosPagosTotales", IDCF, "NUM_DOC", ComplementosPagosTotales, "OperacionId", IdMaestra.ToString(), "NUMERO");
                     }
@@ -310,24 +308,24 @@ namespace ReaderCFDI.Loader
                         // which is reused and overwritten on each pass.
                         CopyRow("gComprobanteDET", 0, "", gComprobanteDET, "ClaveGuidDet", oldGuid, "TEXTO");
 
-                        int IDCF = data.Tables["ImpuestoProducto"].Rows.Count;
+                        int IDCF = data.Tables["ImpuestoProducto"].Rows.Count + 1;
 
                         ImpuestoProducto["ClaveGuidDet"] = newGuid.ToString();
                         CopyRow("ImpuestoProducto", IDCF, "NUM_DOC", ImpuestoProducto, "ClaveGuidDet", oldGuid, "TEXTO");
                     }
                 }
 
-                int ITS = data.Tables["ImpuestosTraslados"].Rows.Count;
+                int ITS = data.Tables["ImpuestosTraslados"].Rows.Count + 1;
                 ImpuestosTraslados.Add("IdComprobante", nIdMaestra.ToString());
                 CopyRow("ImpuestosTraslados", ITS, "NUM_DOC", ImpuestosTraslados, "IdComprobante", IdMaestra.ToString(), "NUMERO");
 
-                int IRT = data.Tables["ImpuestosRetenciones"].Rows.Count;
+                int IRT = data.Tables["ImpuestosRetenciones"].Rows.Count + 1;
                 ImpuestosRetenciones.Add("IdComprobante", nIdMaestra.ToString());
                 CopyRow("ImpuestosRetenciones", IRT, "NUM_DOC", ImpuestosRetenciones, "IdComprobante", IdMaestra.ToString(), "NUMERO");
 
                 // The totals dictionary is reused here for AddendaNumOrden, matched by the source
                 // UUID and rewritten to UUIDGeneric.
-                int ANO = data.Tables["AddendaNumOrden"].Rows.Count;
+                int ANO = data.Tables["AddendaNumOrden"].Rows.Count + 1;
                 ImpuestosTotales.Add("UUID", UUIDGeneric);
                 CopyRow("AddendaNumOrden", ANO, "NUM_DOC", ImpuestosTotales, "UUID", UUID, "TEXTO");
 
@@ -393,7 +391,7 @@ namespace ReaderCFDI.Loader
 
                                 // Specific descriptions are re-keyed to the new goods NUM_DOC
                                 // ICEM, matched by the old one.
-                                int IMDE = data.Tables["MercanciaDescripcionEspecifica"].Rows.Count;
+                                int IMDE = data.Tables["MercanciaDescripcionEspecifica"].Rows.Count + 1;
 
                                 MercanciaDescripcionEspecifica["OperacionId"] = ICEM.ToString();
 
