@@ -555,7 +555,10 @@ namespace ReaderCFDI.Loader
                 dataMaestra["Estatus"] = "0";
                 dataMaestra["Cancelado"] = 0;
                 dataMaestra["Sucursal"] = 0;
-                dataMaestra["RFCProvCertif"] = dataSetXml.Tables["TimbreFiscalDigital"].Rows[0]["RFCProvCertif"].ToString();
+                if (dataSetXml.Tables["TimbreFiscalDigital"].Columns.Contains("RFCProvCertif"))
+                {
+                    dataMaestra["RFCProvCertif"] = dataSetXml.Tables["TimbreFiscalDigital"].Rows[0]["RFCProvCertif"].ToString();
+                }
 
                 // Leyenda is optional in the stamp table, so it is copied only when that column
                 // was produced when the XML was read into the DataSet.
