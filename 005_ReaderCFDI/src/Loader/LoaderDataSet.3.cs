@@ -19,7 +19,7 @@ namespace ReaderCFDI.Loader
         {
             try
             {
-                foreach (ComprobanteImpuestosRetencion ret in Comprobante32.Impuestos.Retenciones)
+                foreach (ComprobanteImpuestosRetencion ret in Comprobante32.Impuestos.Retenciones ?? Enumerable.Empty<ComprobanteImpuestosRetencion>())
                 {
                     // The new row's key is the current row count plus 1. For example, a table with
                     // 4 rows gives the next row CVE_ENC and NUM_DOC 5.
@@ -452,7 +452,8 @@ namespace ReaderCFDI.Loader
                 {
                     // The LIKE match picks up every gMaestra row whose UUID contains this
                     // invoice's UUID. This can be several rows, and each one is cleared in turn.
-                    DataRow[] result = data.Tables["gMaestra"].Select($"UUID like '%{UUID}%'");
+                    // An empty UUID is matched by NUM_DOC instead.
+                    DataRow[] result = data.Tables["gMaestra"].Select(string.IsNullOrEmpty(UUID) ? $"NUM_DOC = {IdgMaestra}" : $"UUID like '%{UUID}%'");
                     // The NUM_DOC values are copied first because the recursive calls below remove
                     // gMaestra rows while this list is still being walked.
                     List<int> gMaestras = new List<int>();
@@ -561,7 +562,7 @@ namespace ReaderCFDI.Loader
                 // matched gMaestra row has no header.
                 if (LevelOfRemove == 11)
                 {
-                    DataRow[] result = data.Tables["gMaestra"].Select($"UUID like '%{UUID}%'");
+                    DataRow[] result = data.Tables["gMaestra"].Select(string.IsNullOrEmpty(UUID) ? $"NUM_DOC = {IdgMaestra}" : $"UUID like '%{UUID}%'");
                     if (result != null)
                     {
                         if (result.Length > 0)
