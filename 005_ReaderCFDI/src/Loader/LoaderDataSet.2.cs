@@ -718,14 +718,14 @@ namespace ReaderCFDI.Loader
         }
 
         /// <summary>
-        /// Writes one row for each invoice-level traslado. Impuestos.Traslados must be non-null, or
-        /// the loop throws. CVE_ENC and NUM_DOC both take the next 1-based position.
+        /// Writes one row for each invoice-level traslado; without Traslados no row is written.
+        /// CVE_ENC and NUM_DOC both take the next 1-based position.
         /// </summary>
         private void Load_ImpuestosTraslados_32(Comprobante Comprobante32, int IdMaestra)
         {
             try
             {
-                foreach (var concepto in Comprobante32.Impuestos.Traslados)
+                foreach (var concepto in Comprobante32.Impuestos.Traslados ?? Enumerable.Empty<ComprobanteImpuestosTraslado>())
                 {
                     // The count is read before the row is added, so the row gets position + 1. For
                     // example, with 3 existing rows the new one gets 4.

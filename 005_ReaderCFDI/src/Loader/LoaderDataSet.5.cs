@@ -205,12 +205,14 @@ namespace ReaderCFDI.Loader
                 newGComprobanteENC["Serie"] = Comprobante.Serie;
                 newGComprobanteENC["Folio"] = Comprobante.Folio;
                 newGComprobanteENC["Confirmacion"] = Comprobante.Confirmacion;
-                // CfdiRelacionados is dereferenced without a null check. If it is null, the
-                // resulting exception goes through the catch below.
-                newGComprobanteENC["TipoRelacion"] = Comprobante.CfdiRelacionados.TipoRelacion;
+                // CfdiRelacionados is optional. If it is null, the relation columns stay unset.
+                if (Comprobante.CfdiRelacionados != null)
+                {
+                    newGComprobanteENC["TipoRelacion"] = Comprobante.CfdiRelacionados.TipoRelacion;
+                }
 
                 // Only the first related UUID is stored, even when several are listed.
-                if (Comprobante.CfdiRelacionados.CfdiRelacionado != null && Comprobante.CfdiRelacionados.CfdiRelacionado.Count > 0)
+                if (Comprobante.CfdiRelacionados?.CfdiRelacionado != null && Comprobante.CfdiRelacionados.CfdiRelacionado.Count > 0)
                 {
                     newGComprobanteENC["CfdiRelacionadoUUID"] = Comprobante.CfdiRelacionados.CfdiRelacionado.ElementAt(0).UUID;
                 }
@@ -285,7 +287,7 @@ namespace ReaderCFDI.Loader
                     }
                     // Only the first transferred tax and the first withheld tax of a line fill the
                     // flat columns. The totals below cover all of them.
-                    if (k.Impuestos.Traslados != null && k.Impuestos.Traslados.Count > 0)
+                    if (k.Impuestos?.Traslados != null && k.Impuestos.Traslados.Count > 0)
                     {
                         ComprobanteConceptoImpuestosTraslado Traslado = k.Impuestos.Traslados.ElementAt(0);
                         gComprobanteDet["TrasladoImpuesto"] = Traslado.Impuesto;
@@ -294,7 +296,7 @@ namespace ReaderCFDI.Loader
                         gComprobanteDet["TrasladoTasaoCuota"] = Traslado.TasaOCuota;
                         gComprobanteDet["TrasladoImporte"] = Traslado.Importe;
                     }
-                    if (k.Impuestos.Retenciones != null && k.Impuestos.Retenciones.Count > 0)
+                    if (k.Impuestos?.Retenciones != null && k.Impuestos.Retenciones.Count > 0)
                     {
                         ComprobanteConceptoImpuestosRetencion Retencion = k.Impuestos.Retenciones.ElementAt(0);
                         gComprobanteDet["RetencionImpuesto"] = Retencion.Impuesto;
@@ -365,8 +367,11 @@ namespace ReaderCFDI.Loader
         {
             try
             {
-                // Impuestos and Traslados are not null-checked. An invoice without document-level
-                // transferred taxes throws here and surfaces through LoadImpuestos33.
+                // An invoice without document-level transferred taxes stores no rows.
+                if (Comprobante.Impuestos?.Traslados == null)
+                {
+                    return;
+                }
                 foreach (var item in Comprobante.Impuestos.Traslados)
                 {
                     var counter = data.Tables["ImpuestosTraslados"].Rows.Count;
@@ -426,6 +431,10 @@ namespace ReaderCFDI.Loader
         {
             try
             {
+                if (Comprobante.Impuestos?.Retenciones == null)
+                {
+                    return;
+                }
                 foreach (var item in Comprobante.Impuestos.Retenciones)
                 {
                     var counter = data.Tables["ImpuestosRetenciones"].Rows.Count;

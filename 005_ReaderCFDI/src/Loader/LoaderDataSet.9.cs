@@ -136,8 +136,7 @@ namespace ReaderCFDI.Loader
 
         /// <summary>
         /// Writes one ImpuestosTraslados row per invoice-level transferred tax, linked to the
-        /// master by IdComprobante. With no Impuestos node nothing is written; if Traslados is null
-        /// while Impuestos is present, the loop throws.
+        /// master by IdComprobante. With no Impuestos node or no Traslados nothing is written.
         /// </summary>
         private void Load_ImpuestosTraslados_40(CFDlibSerializer.Entities.Cfd40.Comprobante Comprobante40, int idMaestra)
         {
@@ -145,7 +144,7 @@ namespace ReaderCFDI.Loader
             {
                 var MaestraCount = data.Tables[E_Tables.gMaestra.ToString()].Rows.Count;
 
-                if (Comprobante40.Impuestos != null)
+                if (Comprobante40.Impuestos?.Traslados != null)
                 {
                     foreach (var ItemTraslado in Comprobante40.Impuestos.Traslados)
                     {
@@ -204,7 +203,7 @@ namespace ReaderCFDI.Loader
 
         /// <summary>
         /// Writes one ImpuestosRetenciones row per invoice-level withholding. With no Impuestos
-        /// node nothing is written; a null Retenciones list under a present node throws.
+        /// node or no Retenciones nothing is written.
         /// </summary>
         private void Load_ImpuestosRetenciones_40(CFDlibSerializer.Entities.Cfd40.Comprobante Comprobante40, int idMaestra)
         {
@@ -212,7 +211,7 @@ namespace ReaderCFDI.Loader
             {
                 var MaestraCount = data.Tables[E_Tables.gMaestra.ToString()].Rows.Count;
 
-                if (Comprobante40.Impuestos != null)
+                if (Comprobante40.Impuestos?.Retenciones != null)
                 {
                     foreach (var ItemRetencion in Comprobante40.Impuestos.Retenciones)
                     {
