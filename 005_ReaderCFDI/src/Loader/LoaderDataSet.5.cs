@@ -506,7 +506,7 @@ namespace ReaderCFDI.Loader
                             var dt = ds.Tables[0];
 
                             float Tasa = 0;
-                            float Importe = 0;
+                            decimal Importe = 0m;
                             string impuesto = string.Empty;
                             foreach (DataRow row in dt.Rows)
                             {
@@ -519,20 +519,18 @@ namespace ReaderCFDI.Loader
                                 {
                                     case "DERSAN":
                                         impuesto = "DERSAN";
-                                        // The amount goes through float, which keeps about 7
-                                        // significant digits. For example, 12345678.91 is stored
-                                        // as 12345679.
-                                        Importe = Convert.ToSingle(row["Importe"]);
+                                        // The amount goes through decimal, so it keeps its cents.
+                                        Importe = Convert.ToDecimal(row["Importe"]);
                                         Tasa = 0;
                                         break;
                                     case "DERECHO DE SANEAMIENTO":
                                         impuesto = "DERSAN";
-                                        Importe = Convert.ToSingle(row["Importe"]);
+                                        Importe = Convert.ToDecimal(row["Importe"]);
                                         Tasa = 0;
                                         break;
                                     default:
                                         impuesto = row["ImpLocTrasladado"].ToString().ToUpper();
-                                        Importe = Convert.ToSingle(row["Importe"]);
+                                        Importe = Convert.ToDecimal(row["Importe"]);
                                         Tasa = 0;
                                         break;
                                 }

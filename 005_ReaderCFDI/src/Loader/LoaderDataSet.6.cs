@@ -30,12 +30,14 @@ namespace ReaderCFDI.Loader
                         // The RetencionesLocales element is reparsed on its own into a temporary
                         // DataSet so its attributes become columns such as ImpLocRetenido and
                         // Importe of the first table.
-                        XmlTextReader xmlReader = new XmlTextReader(any.GetElementsByTagName("implocal:RetencionesLocales").Item(0).OuterXml, XmlNodeType.Element, (XmlParserContext)null);
+                        foreach (XmlNode retencion in any.GetElementsByTagName("implocal:RetencionesLocales"))
+                        {
+                        XmlTextReader xmlReader = new XmlTextReader(retencion.OuterXml, XmlNodeType.Element, (XmlParserContext)null);
                         DataSet set = new DataSet();
                         set.ReadXml(xmlReader);
                         DataTable table = set.Tables[0];
                         string impuesto = string.Empty;
-                        float importe = 0f;
+                        decimal importe = 0m;
                         foreach (DataRow lrow in table.Rows)
                         {
                             // Keys come from the current row count, so they are one-based and only
@@ -50,14 +52,13 @@ namespace ReaderCFDI.Loader
                             if (lrow["ImpLocRetenido"].ToString() == "ISN")
                             {
                                 impuesto = "ISN";
-                                // Importe goes through float, so large or many-decimal amounts
-                                // lose precision; a missing or non-numeric Importe throws.
-                                importe = Convert.ToSingle(lrow["Importe"]);
+                                // Importe goes through decimal; a missing or non-numeric Importe throws.
+                                importe = Convert.ToDecimal(lrow["Importe"]);
                             }
                             else
                             {
                                 impuesto = lrow["ImpLocRetenido"].ToString().ToUpper();
-                                importe = Convert.ToSingle(lrow["Importe"]);
+                                importe = Convert.ToDecimal(lrow["Importe"]);
                             }
 
                             drRetenidos["CVE_ENC"] = index_IRL + 1;
@@ -75,6 +76,7 @@ namespace ReaderCFDI.Loader
                             drRetenidos["IdComprobante"] = IdMaestra;
                             drRetenidos["importe"] = importe;
                             drRetenidos.Table.Rows.Add(drRetenidos);
+                        }
                         }
                     }
                 }
