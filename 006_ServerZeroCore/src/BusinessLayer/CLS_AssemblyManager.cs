@@ -26,6 +26,14 @@ namespace ServerZeroCore.BusinessLayer
             private Assembly LoadedAssembly;
 
             /// <summary>
+            /// The proxy lives until its domain is unloaded, so it never expires between runs.
+            /// </summary>
+            public override object InitializeLifetimeService()
+            {
+                return null;
+            }
+
+            /// <summary>
             /// Raised with the plug-in path as sender; it has no null check, so a plug-in that
             /// reports feedback before anything subscribes throws inside the handler, where the
             /// exception is caught and written to the console.
@@ -244,6 +252,7 @@ namespace ServerZeroCore.BusinessLayer
 
         private AppDomain LoadedAssembly;
         private CLS_AssemblyProxy proxy;
+        private CLS_FeedBackProxy FeedBackProxy;
         public SynchronizationContext SyncContext = null;
         public CLS_ScheduledTask_Info ScheduledTaskInfo { get; set; }
 
@@ -304,7 +313,7 @@ namespace ServerZeroCore.BusinessLayer
                 //Creando la instancia del proxy
                 proxy = (CLS_AssemblyProxy)LoadedAssembly.CreateInstanceAndUnwrap(CurrentAssemblyFileFullPath, typeof(CLS_AssemblyProxy).FullName);
                 //Vinculando el evento de respuesta del DLL
-                CLS_FeedBackProxy FeedBackProxy = new CLS_FeedBackProxy(proxy);
+                FeedBackProxy = new CLS_FeedBackProxy(proxy);
                 // The handler is attached before the plug-in is loaded, so no feedback can come
                 // before there is a listener.
                 FeedBackProxy.OnReceiveFeedBack += new EventHandler<FeedBackInfo>(FeedBackProxy_OnReceiveFeedBack);
@@ -331,6 +340,8 @@ namespace ServerZeroCore.BusinessLayer
                     // Errors from Unload are swallowed. The field is not cleared, so calling again
                     // targets an already unloaded domain, and the proxy stays set.
                     AppDomain.Unload(LoadedAssembly);
+                    // The relay's lease never expires, so it is released here with its domain.
+                    if (FeedBackProxy != null) System.Runtime.Remoting.RemotingServices.Disconnect(FeedBackProxy);
                 }
             }
             catch
@@ -373,7 +384,7 @@ namespace ServerZeroCore.BusinessLayer
             }
             catch (Exception ex)
             {
-                throw new Exception(string.Format("ExecuteOption: {0}", ex.Message));
+                throw new Exception(string.Format("ExecuteOption: {0}", (ex is TargetInvocationException && ex.InnerException != null ? ex.InnerException : ex).Message), ex);
             }
         }
 
