@@ -127,7 +127,7 @@ namespace ServerZeroCore.DataLayer
                     }
                     catch (IOException)
                     {
-                        //Paso
+                        throw;
                     }
                     catch (OutOfMemoryException)
                     {
