@@ -33,7 +33,8 @@ namespace ReaderCFDI.BusinessLayer
 			get
 			{
 				// Reads _Counter without advancing it; e.g. 3 of 8 gives 37.5, rounded to 38.
-				_Progress = (int)Math.Round((Convert.ToDouble((_Counter * 100)) / Total));
+				if (Total != 0)
+					_Progress = (int)Math.Round((Convert.ToDouble((_Counter * 100)) / Total));
 				return _Progress;
 			}
 

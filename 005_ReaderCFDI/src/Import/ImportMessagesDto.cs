@@ -28,8 +28,9 @@ namespace ReaderCFDI.Import
             get
             {
                 // Uses the next counter value without advancing it; 5 of 20 gives 25. A zero Total
-                // divides by zero in floating point and the cast yields an undefined integer.
-                _Progress = (Int32)Math.Round((Double)(_Counter * 100) / (Double)Total);
+                // keeps the last progress.
+                if (Total != 0)
+                    _Progress = (Int32)Math.Round((Double)(_Counter * 100) / (Double)Total);
                 return _Progress;
             }
             set

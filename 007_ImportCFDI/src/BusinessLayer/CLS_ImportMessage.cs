@@ -24,7 +24,8 @@ namespace ImportCFDI.BusinessLayer
             {
                 // Uses the field directly, so reading Progress does not advance Counter; Counter 3
                 // of Total 8 rounds 37.5 to 38.
-                _Progress = Convert.ToInt32(Math.Round((double)(_Counter * 100) / (double)Total));
+                if (Total != 0)
+                    _Progress = Convert.ToInt32(Math.Round((double)(_Counter * 100) / (double)Total));
                 return _Progress;
             }
             set { _Progress = value; }
