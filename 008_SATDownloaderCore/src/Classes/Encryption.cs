@@ -116,7 +116,10 @@ namespace SATDownloaderCore.Classes
 
             byte[] plain_text_bytes = new byte[0];
             Array.Resize<byte>(ref plain_text_bytes, cipher_text_bytes.Length);
-            int decryptedByteCount = crypto_stream.Read(plain_text_bytes, 0, plain_text_bytes.Length);
+            int decryptedByteCount = 0;
+            int readCount;
+            while ((readCount = crypto_stream.Read(plain_text_bytes, decryptedByteCount, plain_text_bytes.Length - decryptedByteCount)) > 0)
+                decryptedByteCount += readCount;
 
             memory_stream.Close();
             crypto_stream.Close();
