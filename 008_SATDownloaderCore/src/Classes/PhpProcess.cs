@@ -41,11 +41,18 @@ namespace SATDownloaderCore.Classes
             p.StartInfo.WorkingDirectory = (this._overwritePath) ? this._executionPath : Environment.CurrentDirectory;
             p.StartInfo.CreateNoWindow = true;
             p.Start();
+            var output = p.StandardOutput.ReadToEndAsync();
             if (timeInMinutes > 0)
-                p.WaitForExit(timeInMinutes * 60000);
+            {
+                if (!p.WaitForExit(timeInMinutes * 60000))
+                {
+                    p.Kill();
+                    return output.IsCompleted ? output.Result : string.Empty;
+                }
+            }
             else
                 p.WaitForExit();
-            return p.StandardOutput.ReadToEnd();
+            return output.Result;
         }
 
         private string GetParameters(DownloadInfo downloadInfo, bool isCiecAuth, bool isCancellated)
@@ -63,7 +70,7 @@ namespace SATDownloaderCore.Classes
             string cerPath = downloadInfo.CerFolder;
             if (string.IsNullOrEmpty(cerPath?.Trim()))
                 throw new Exception("Se requiere definir la ruta donde se recuperaran los archivos de la FIEL.");
-            string arguments = $"{phpFile} \"{script}\" \"{startDate}\" \"{endDate}\" {emited} {received} {(int)downloadInfo.DownloadType} \"{StripQuotes(outputPath)}\" ";
+            string arguments = $"\"{phpFile}\" \"{script}\" \"{startDate}\" \"{endDate}\" {emited} {received} {(int)downloadInfo.DownloadType} \"{StripQuotes(outputPath)}\" ";
             if(isCiecAuth)
             {
                 if (String.IsNullOrEmpty(downloadInfo.Rfc) || String.IsNullOrEmpty(downloadInfo.Ciec))
@@ -88,14 +95,14 @@ namespace SATDownloaderCore.Classes
                 throw new Exception("Se requiere definir la ruta donde almacenar los archivos.");
             this.VerifyFolder(outputPath);
 
-            return $"{phpFile} \"{script}\" \"{StripQuotes(uuidFile)}\" {(isEmited ? 1 : 0)} {(int)downloadType} \"{StripQuotes(outputPath)}\" \"{StripQuotes(rfc)}\" \"{StripQuotes(ciec)}\"";
+            return $"\"{phpFile}\" \"{script}\" \"{StripQuotes(uuidFile)}\" {(isEmited ? 1 : 0)} {(int)downloadType} \"{StripQuotes(outputPath)}\" \"{StripQuotes(rfc)}\" \"{StripQuotes(ciec)}\"";
         }
 
         public string GetUUIDParameters(string uuidFile, bool isEmited, string outputPath, string cerPath, DownloadType downloadType)
         {
             string phpFile = (this._overwritePath) ? new FileInfo(Path.Combine(this._executionPath, _phpFileName)).FullName : new FileInfo(_phpFileName).FullName;
             string script = (this._overwritePath) ? new FileInfo(Path.Combine(this._executionPath, _scriptUUIDFileName)).FullName : new FileInfo(_scriptUUIDFileName).FullName;
-            string arguments = $"{phpFile} \"{script}\" \"{StripQuotes(uuidFile)}\" {(isEmited ? 1 : 0)} {(int)downloadType} ";
+            string arguments = $"\"{phpFile}\" \"{script}\" \"{StripQuotes(uuidFile)}\" {(isEmited ? 1 : 0)} {(int)downloadType} ";
             
             if (string.IsNullOrEmpty(outputPath?.Trim()))
                 throw new Exception("Se requiere definir la ruta donde almacenar los archivos.");
