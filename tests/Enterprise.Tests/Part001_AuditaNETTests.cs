@@ -79,6 +79,14 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void Part001_DivisasIsValid_RemovesTheAddendaBelowTheRoot()
+        {
+            object[] args = { File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "CFDI", "Factura33.xml")) };
+            Assert.True((bool)Private(new CLS_Divisas_BAL(), "IsValid", args));
+            Assert.DoesNotContain("Addenda", (string)args[0]);
+        }
+
+        [Fact]
         public void Part001_DivisasLoad_ReportsTheDatabaseErrorThroughTheCallback()
         {
             var callback = new CLS_BackgroundCallBack();

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Xml.Linq;
@@ -38,6 +40,13 @@ namespace Enterprise.Tests
             Assert.Null(wrong.DownloadFromSWSATOneByOneNew(solicitud, carpeta, ref errorDescarga, new CLS_PaqueteInfo { IdPaquete = "X_01" }));
             Assert.NotEmpty(errorDescarga);
             Directory.Delete(carpeta, true);
+        }
+
+        [Fact]
+        public void Part002_SoapTemplate_BuildsTheEnvelopeWithTheMethodAndItsParameters()
+        {
+            var request = new SOAP("http://127.0.0.1/").GetRequestXml(SOAP.eSoapVersion.Soap11, "Autentica", new Dictionary<string, string> { { "rfc", Rfc } });
+            Assert.Equal(Rfc, request.Descendants(XName.Get("rfc", SOAP.DefaultNameSpace)).Single().Value);
         }
 
         [Theory]

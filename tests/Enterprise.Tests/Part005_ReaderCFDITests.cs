@@ -4,6 +4,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Xml;
 using ReaderCFDI.Import;
 using ReaderCFDI.Loader;
 using Xunit;
@@ -41,6 +42,49 @@ namespace Enterprise.Tests
             Assert.DoesNotContain("LeyendasFiscales", light);
             Assert.Contains("tfd:TimbreFiscalDigital", light);
             Assert.Contains("pago10:Pagos", light);
+        }
+
+        [Fact]
+        public void Nomina12_PensionAndSeveranceRows_AreWrittenOncePerReceipt()
+        {
+            XmlDocument xml = new XmlDocument();
+            xml.LoadXml(File.ReadAllText(Path.Combine(DataFolder, "Nomina12.xml")).Replace("</nomina12:Percepciones>",
+                "<nomina12:Percepcion TipoPercepcion=\"039\" Clave=\"039\" Concepto=\"Pension\" ImporteGravado=\"500.00\" ImporteExento=\"0.00\"/>"
+                + "<nomina12:JubilacionPensionRetiro TotalUnaExhibicion=\"500.00\" IngresoAcumulable=\"500.00\" IngresoNoAcumulable=\"0.00\"/>"
+                + "<nomina12:SeparacionIndemnizacion TotalPagado=\"900.00\" NumAñosServicio=\"3\" UltimoSueldoMensOrd=\"300.00\" IngresoAcumulable=\"300.00\" IngresoNoAcumulable=\"600.00\"/></nomina12:Percepciones>"));
+            CFDlibSerializer.Entities.Cfd32.Comprobante comprobante = new CFDlibSerializer.Entities.Cfd32.Comprobante();
+            comprobante.Conceptos.Add(new CFDlibSerializer.Entities.Cfd32.ComprobanteConcepto { descripcion = "Pago de nómina" });
+            comprobante.Complemento.Any.Add((XmlElement)xml.GetElementsByTagName("nomina12:Nomina")[0]);
+
+            DataTable recibo = ((List<DataTable>)Call(new LoaderDataSet(""), "GetNomina12BookDataSet_List", comprobante, "UUID")).Single();
+
+            Assert.Equal("D,D,P,J,S,P", string.Join(",", recibo.Rows.Cast<DataRow>().Select(r => r["TipoMovimiento"])));
+        }
+
+        [Fact]
+        public void Rollback_OfAnInvoiceWithoutUuid_KeepsTheOtherInvoices()
+        {
+            LoaderDataSet loader = new LoaderDataSet("");
+            loader.SetConfigImport(new LoaderSettingsDto { RFCCompany = "AAA010101AAA", User = "PRUEBA", TipoFecha = "", FolderErrorsDefault = Path.GetTempPath() });
+            loader.InitConfig();
+            DataSet data = (DataSet)typeof(LoaderDataSet).GetField("data", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(loader);
+            foreach (string uuid in new[] { "3A4B5C6D-7E8F-4A9B-8C0D-1E2F3A4B5C04", "" })
+            {
+                int id = data.Tables["gMaestra"].Rows.Count + 1;
+                DataRow maestra = data.Tables["gMaestra"].NewRow();
+                maestra["NUM_DOC"] = id;
+                maestra["UUID"] = uuid;
+                data.Tables["gMaestra"].Rows.Add(maestra);
+                DataRow encabezado = data.Tables["gComprobanteENC"].NewRow();
+                encabezado["NUM_DOC"] = id;
+                encabezado["IdgMaestra"] = id;
+                data.Tables["gComprobanteENC"].Rows.Add(encabezado);
+            }
+
+            // The second invoice failed after its payments were loaded.
+            Call(loader, "RemoveRowTablesBulk", 2, 2, 10, false);
+
+            Assert.Equal("3A4B5C6D-7E8F-4A9B-8C0D-1E2F3A4B5C04", data.Tables["gMaestra"].Rows.Cast<DataRow>().Single()["UUID"]);
         }
 
         [Fact]

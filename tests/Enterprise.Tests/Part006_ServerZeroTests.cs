@@ -103,6 +103,18 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void Configuration_LockedFile_FailsTheLoadInsteadOfStartingEmpty()
+        {
+            string Folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            new CLS_Configuration_DAL(Folder).SaveGeneralConfig(new CLS_GeneralConfig_Info { ServicePort = 4000, ClientPort = 3578 });
+            using (File.Open(Path.Combine(Folder, "ServerZeroConfig.xml"), FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            {
+                Assert.StartsWith("CLS_Configuration_DAL: LoadConfiguration: ", Assert.Throws<Exception>(() => new CLS_Configuration_DAL(Folder)).Message);
+            }
+            Directory.Delete(Folder, true);
+        }
+
+        [Fact]
         public void Licence_WithoutLicenceFile_IsRefusedAndTimerRunsNoTask()
         {
             int Port = FreePort();

@@ -42,6 +42,12 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void ImportMessage_ProgressBeforeTheTotalIsKnown_IsZero()
+        {
+            Assert.Equal(0, new CLS_ImportMessage().Progress);
+        }
+
+        [Fact]
         public void Renumber_ShiftsEachNumDocAndEveryLinkByTheOffsetOfItsTable()
         {
             DataSet data = TablesSchemas.StructureGenericDataset();

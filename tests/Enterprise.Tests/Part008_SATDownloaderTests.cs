@@ -49,6 +49,8 @@ namespace Enterprise.Tests
             var process = new PhpProcess(_folder);
             var args = process.GetUUIDParametersCIEC("uu\"ids.txt", true, Path.Combine(_folder, "out"), "AAA010101AAA", "cl\"ave", DownloadType.Metadata);
             Assert.EndsWith($"\"uuids.txt\" 1 2 \"{Path.Combine(_folder, "out")}\" \"AAA010101AAA\" \"clave\"", args);
+            // The interpreter's path is quoted, so a folder with spaces stays one argument.
+            Assert.StartsWith("\"" + new FileInfo(Path.Combine(_folder, @"php\php.exe")).FullName + "\" ", args);
             Assert.Throws<System.ComponentModel.Win32Exception>(() => process.RunProcess(args, 1));
         }
 
