@@ -37,7 +37,7 @@ namespace Enterprise.Tests
             catch (TargetInvocationException ex) { throw ex.InnerException; }
         }
 
-        // ---- issue 9: helpers of CLS_Funciones ----
+        // ---- helpers of CLS_Funciones ----
         [Theory]
         [InlineData("EPR010101AB1", 0)]
         [InlineData("AAA010101AAA & Cía", 3)]
@@ -64,7 +64,7 @@ namespace Enterprise.Tests
             Assert.EndsWith("uno" + Environment.NewLine, File.ReadAllText(path));
         }
 
-        // ---- issue 9: the SQL Server jobs reach the database and take their error paths ----
+        // ---- the SQL Server jobs reach the database and take their error paths ----
         [Fact]
         public void Part001_DataLayerJobs_ReachSqlServer()
         {
@@ -97,7 +97,7 @@ namespace Enterprise.Tests
             Assert.StartsWith("MessageShowError|LoadData: GetXML: ", steps[1]);
         }
 
-        // ---- issue 10: the report installer ----
+        // ---- the report installer ----
         [Theory]
         [InlineData("--Version: !v2.0.1\nSELECT 1", "v2.0.1")]
         [InlineData("SELECT 1 --!v2.0.1", "v1.0.0")]
@@ -115,7 +115,7 @@ namespace Enterprise.Tests
             Assert.Contains("ON [dbo].[GMAESTRASAT] ([ANIOSAT] ASC, [MESSAT] DESC) INCLUDE ([TOTALSAT])", ddl);
         }
 
-        // ---- issue 11: the structure check ----
+        // ---- the structure check ----
         [Fact]
         public void Part001_StructureCheck_NamesTheModuleAndRollsBackOnTheDatabaseError()
         {
