@@ -423,7 +423,7 @@ namespace ConnectorSATCore.BusinessLayer
             wsRequestInfo.CustomHttpRequest.UserAgent = "RalleNia";
             wsRequestInfo.CustomHttpRequest.Method = "POST";
             wsRequestInfo.CustomHttpRequest.Headers.Add("SOAPAction", "http://DescargaMasivaTerceros.sat.gob.mx/ISolicitaDescargaService/SolicitaDescarga" + str2);
-            wsRequestInfo.CustomHttpRequest.Headers.Add("Authorization", string.Format("WRAP access_token=\"{0}\"", (object)token));
+            wsRequestInfo.CustomHttpRequest.Headers.Add("Authorization", string.Format("WRAP access_token=\"{0}\"", token));
             wsRequestInfo.CustomHttpRequest.ContentType = "text/xml;charset=\"utf-8\"";
             wsRequestInfo.CustomHttpRequest.Accept = "text/xml";
             // The timeout is in milliseconds: 3,600,000 ms is one hour.
@@ -431,20 +431,20 @@ namespace ConnectorSATCore.BusinessLayer
             StringBuilder spWs = new StringBuilder();
             spWs.AppendLine(string.Format("<?xml version=\"1.0\" encoding=\"utf - 8\"?>"));            
             spWs.AppendLine(string.Format("<soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\">"));
-            spWs.AppendLine(string.Format("<soap:Body>"));
+            spWs.AppendLine("<soap:Body>");
             spWs.AppendLine(string.Format("<SolicitaDescarga" + str2 + " xmlns=\"http://DescargaMasivaTerceros.sat.gob.mx\">"));
             // The solicitud start tag is left open. AppendSolicitudToBodyNew writes its attributes
             // and closes the tag with the ">" after RfcACuentaTerceros, so that call must come
             // before the signature is appended.
-            spWs.AppendLine(string.Format("<solicitud "));
+            spWs.AppendLine("<solicitud ");
             // The order of these two calls decides the layout: attributes and RfcReceptores first,
             // then Signature as the last child of solicitud.
             this.AppendSolicitudToBodyNew(ref spWs, emitedRequest, receivedRequest);
             this.AppendSignatureToBodyNew(ref spWs, emitedRequest, receivedRequest);
-            spWs.AppendLine(string.Format("</solicitud>"));
+            spWs.AppendLine("</solicitud>");
             spWs.AppendLine(string.Format("</SolicitaDescarga" + str2 + ">"));
-            spWs.AppendLine(string.Format("</soap:Body>"));
-            spWs.AppendLine(string.Format("</soap:Envelope>"));
+            spWs.AppendLine("</soap:Body>");
+            spWs.AppendLine("</soap:Envelope>");
             string str3 = spWs.ToString();
             wsRequestInfo.CustomSoapRequestString = str3;
             return wsRequestInfo;
@@ -468,24 +468,24 @@ namespace ConnectorSATCore.BusinessLayer
             wsRequestInfo.CustomHttpRequest.UserAgent = "RalleNia";
             wsRequestInfo.CustomHttpRequest.Method = "POST";
             wsRequestInfo.CustomHttpRequest.Headers.Add("SOAPAction", "http://DescargaMasivaTerceros.sat.gob.mx/ISolicitaDescargaService/SolicitaDescargaFolio");
-            wsRequestInfo.CustomHttpRequest.Headers.Add("Authorization", string.Format("WRAP access_token=\"{0}\"", (object)token));
+            wsRequestInfo.CustomHttpRequest.Headers.Add("Authorization", string.Format("WRAP access_token=\"{0}\"", token));
             wsRequestInfo.CustomHttpRequest.ContentType = "text/xml;charset=\"utf-8\"";
             wsRequestInfo.CustomHttpRequest.Accept = "text/xml";
             wsRequestInfo.CustomHttpRequest.Timeout = 3600000;
             StringBuilder spWs = new StringBuilder();
             spWs.AppendLine(string.Format("<?xml version=\"1.0\" encoding=\"utf - 8\"?>"));
             spWs.AppendLine(string.Format("<soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\">"));
-            spWs.AppendLine(string.Format("<soap:Body>"));
+            spWs.AppendLine("<soap:Body>");
             spWs.AppendLine(string.Format("<SolicitaDescargaFolio xmlns=\"http://DescargaMasivaTerceros.sat.gob.mx\">"));
-            spWs.AppendLine(string.Format("<solicitud "));
+            spWs.AppendLine("<solicitud ");
             // Writes the attributes of the open solicitud tag. The signature is appended right
             // after them.
             this.AppendSolicitudByUuidToBodyNew(ref spWs, uuidRequest);
             this.AppendSignatureByUuidToBodyNew(ref spWs, uuidRequest);
-            spWs.AppendLine(string.Format("</solicitud>"));
-            spWs.AppendLine(string.Format("</SolicitaDescargaFolio>"));
-            spWs.AppendLine(string.Format("</soap:Body>"));
-            spWs.AppendLine(string.Format("</soap:Envelope>"));
+            spWs.AppendLine("</solicitud>");
+            spWs.AppendLine("</SolicitaDescargaFolio>");
+            spWs.AppendLine("</soap:Body>");
+            spWs.AppendLine("</soap:Envelope>");
             string str3 = spWs.ToString();
             wsRequestInfo.CustomSoapRequestString = str3;
             return wsRequestInfo;
@@ -502,24 +502,24 @@ namespace ConnectorSATCore.BusinessLayer
             if (emitedRequest != null)
             {
                 if (!string.IsNullOrWhiteSpace(emitedRequest.Complemento))
-                    spWs.AppendLine(string.Format("Complemento=\"{0}\"", (object)emitedRequest.Complemento));
+                    spWs.AppendLine(string.Format("Complemento=\"{0}\"", emitedRequest.Complemento));
                 if (!string.IsNullOrWhiteSpace(emitedRequest.EstadoComprobante))
-                    spWs.AppendLine(string.Format("EstadoComprobante=\"{0}\"", (object)emitedRequest.EstadoComprobante));
+                    spWs.AppendLine(string.Format("EstadoComprobante=\"{0}\"", emitedRequest.EstadoComprobante));
                 
                 // Dates use the sortable "s" format. For example, 2023-01-31 00:00:00 is written
                 // as 2023-01-31T00:00:00.
-                spWs.AppendLine(string.Format("FechaInicial=\"{0}\"", (object)emitedRequest.FechaInicial.ToString("s")));
-                spWs.AppendLine(string.Format("FechaFinal=\"{0}\"", (object)emitedRequest.FechaFinal.ToString("s")));
+                spWs.AppendLine(string.Format("FechaInicial=\"{0}\"", emitedRequest.FechaInicial.ToString("s")));
+                spWs.AppendLine(string.Format("FechaFinal=\"{0}\"", emitedRequest.FechaFinal.ToString("s")));
                 // Only "&" is escaped, and only in RFC values. The other values go into the
                 // attribute text unescaped.
-                spWs.AppendLine(string.Format("RfcEmisor=\"{0}\"", (object)emitedRequest.RfcEmisor).Replace("&", "&amp;"));
-                spWs.AppendLine(string.Format("RfcSolicitante=\"{0}\"", (object)emitedRequest.RfcSolicitante).Replace("&", "&amp;"));
-                spWs.AppendLine(string.Format("TipoSolicitud=\"{0}\"", (object)emitedRequest.TipoSolicitud));
+                spWs.AppendLine(string.Format("RfcEmisor=\"{0}\"", emitedRequest.RfcEmisor).Replace("&", "&amp;"));
+                spWs.AppendLine(string.Format("RfcSolicitante=\"{0}\"", emitedRequest.RfcSolicitante).Replace("&", "&amp;"));
+                spWs.AppendLine(string.Format("TipoSolicitud=\"{0}\"", emitedRequest.TipoSolicitud));
                 // This line writes the ">" that closes the solicitud start tag. The child elements
                 // follow it.
-                spWs.AppendLine(string.Format("RfcACuentaTerceros=\"{0}\">", (object)string.Empty));
+                spWs.AppendLine(string.Format("RfcACuentaTerceros=\"{0}\">", string.Empty));
 
-                spWs.AppendLine(string.Format("<RfcReceptores>"));
+                spWs.AppendLine("<RfcReceptores>");
                 // Only the first receptor is written. A null, empty or blank first entry gives an
                 // empty RfcReceptor element.
                 if (emitedRequest.RfcReceptores != null && emitedRequest.RfcReceptores.Length > 0 && !string.IsNullOrWhiteSpace(emitedRequest.RfcReceptores[0]?.ToString()))
@@ -528,9 +528,9 @@ namespace ConnectorSATCore.BusinessLayer
                 }
                 else
                 {
-                    spWs.AppendLine(string.Format("<RfcReceptor/>"));
+                    spWs.AppendLine("<RfcReceptor/>");
                 }
-                spWs.AppendLine(string.Format("</RfcReceptores>"));
+                spWs.AppendLine("</RfcReceptores>");
 
             }
             else
@@ -538,15 +538,15 @@ namespace ConnectorSATCore.BusinessLayer
                 // The received branch has no child elements. The solicitud tag is closed by the
                 // RfcACuentaTerceros line, and the Signature follows directly.
                 if (!string.IsNullOrWhiteSpace(receivedRequest.Complemento))
-                    spWs.AppendLine(string.Format("Complemento=\"{0}\"", (object)receivedRequest.Complemento));
+                    spWs.AppendLine(string.Format("Complemento=\"{0}\"", receivedRequest.Complemento));
                 if (!string.IsNullOrWhiteSpace(receivedRequest.EstadoComprobante))
-                    spWs.AppendLine(string.Format("EstadoComprobante=\"{0}\"", (object)receivedRequest.EstadoComprobante));
-                spWs.AppendLine(string.Format("FechaInicial=\"{0}\"", (object)receivedRequest.FechaInicial.ToString("s")));
-                spWs.AppendLine(string.Format("FechaFinal=\"{0}\"", (object)receivedRequest.FechaFinal.ToString("s")));
-                spWs.AppendLine(string.Format("RfcReceptor=\"{0}\"", (object)receivedRequest.RfcReceptor).Replace("&", "&amp;"));
-                spWs.AppendLine(string.Format("RfcSolicitante=\"{0}\"", (object)receivedRequest.RfcSolicitante).Replace("&", "&amp;"));
-                spWs.AppendLine(string.Format("TipoSolicitud=\"{0}\"", (object)receivedRequest.TipoSolicitud));
-                spWs.AppendLine(string.Format("RfcACuentaTerceros=\"{0}\">", (object)string.Empty));
+                    spWs.AppendLine(string.Format("EstadoComprobante=\"{0}\"", receivedRequest.EstadoComprobante));
+                spWs.AppendLine(string.Format("FechaInicial=\"{0}\"", receivedRequest.FechaInicial.ToString("s")));
+                spWs.AppendLine(string.Format("FechaFinal=\"{0}\"", receivedRequest.FechaFinal.ToString("s")));
+                spWs.AppendLine(string.Format("RfcReceptor=\"{0}\"", receivedRequest.RfcReceptor).Replace("&", "&amp;"));
+                spWs.AppendLine(string.Format("RfcSolicitante=\"{0}\"", receivedRequest.RfcSolicitante).Replace("&", "&amp;"));
+                spWs.AppendLine(string.Format("TipoSolicitud=\"{0}\"", receivedRequest.TipoSolicitud));
+                spWs.AppendLine(string.Format("RfcACuentaTerceros=\"{0}\">", string.Empty));
             }
 
         }
@@ -559,8 +559,8 @@ namespace ConnectorSATCore.BusinessLayer
         {
             // Folio is left out when blank.
             if (!string.IsNullOrWhiteSpace(request.Folio))
-                spWs.AppendLine(string.Format("Folio=\"{0}\"", (object)request.Folio));
-            spWs.AppendLine(string.Format("RfcSolicitante=\"{0}\">", (object)request.RfcSolicitante).Replace("&", "&amp;"));
+                spWs.AppendLine(string.Format("Folio=\"{0}\"", request.Folio));
+            spWs.AppendLine(string.Format("RfcSolicitante=\"{0}\">", request.RfcSolicitante).Replace("&", "&amp;"));
         }
 
         /// <summary>
@@ -595,28 +595,28 @@ namespace ConnectorSATCore.BusinessLayer
             // The Signature element declares the xmldsig namespace as its default, so its children
             // are not in the SOAP operation's namespace.
             spWs.AppendLine(string.Format("<Signature xmlns=\"http://www.w3.org/2000/09/xmldsig#\">"));
-            spWs.AppendLine(string.Format("<SignedInfo>"));
+            spWs.AppendLine("<SignedInfo>");
             spWs.AppendLine(string.Format("<CanonicalizationMethod Algorithm=\"http://www.w3.org/TR/2001/REC-xml-c14n20010315\"/>"));
             spWs.AppendLine(string.Format("<SignatureMethod Algorithm=\"http://www.w3.org/2000/09/xmldsig#rsa-sha1\"/>"));
             spWs.AppendLine(string.Format("<Reference URI=\"\">"));
-            spWs.AppendLine(string.Format("<Transforms>"));
+            spWs.AppendLine("<Transforms>");
             spWs.AppendLine(string.Format("<Transform Algorithm=\"http://www.w3.org/2000/09/xmldsig#envelopedsignature\"/>"));
-            spWs.AppendLine(string.Format("</Transforms>"));
+            spWs.AppendLine("</Transforms>");
             spWs.AppendLine(string.Format("<DigestMethod Algorithm=\"http://www.w3.org/2000/09/xmldsig#sha1\"/>"));
-            spWs.AppendLine(string.Format("<DigestValue>{0}</DigestValue>", (object)str1));
-            spWs.AppendLine(string.Format("</Reference>"));
-            spWs.AppendLine(string.Format("</SignedInfo>"));
-            spWs.AppendLine(string.Format("<SignatureValue>{0}</SignatureValue>", (object)str2));
-            spWs.AppendLine(string.Format("<KeyInfo>"));
-            spWs.AppendLine(string.Format("<X509Data>"));
-            spWs.AppendLine(string.Format("<X509IssuerSerial>"));
-            spWs.AppendLine(string.Format("<X509IssuerName>{0}</X509IssuerName>", (object)str3));
-            spWs.AppendLine(string.Format("<X509SerialNumber>{0}</X509SerialNumber>", (object)str4));
-            spWs.AppendLine(string.Format("</X509IssuerSerial>"));
-            spWs.AppendLine(string.Format("<X509Certificate>{0}</X509Certificate>", (object)str5));
-            spWs.AppendLine(string.Format("</X509Data>"));
-            spWs.AppendLine(string.Format("</KeyInfo>"));
-            spWs.AppendLine(string.Format("</Signature>"));
+            spWs.AppendLine(string.Format("<DigestValue>{0}</DigestValue>", str1));
+            spWs.AppendLine("</Reference>");
+            spWs.AppendLine("</SignedInfo>");
+            spWs.AppendLine(string.Format("<SignatureValue>{0}</SignatureValue>", str2));
+            spWs.AppendLine("<KeyInfo>");
+            spWs.AppendLine("<X509Data>");
+            spWs.AppendLine("<X509IssuerSerial>");
+            spWs.AppendLine(string.Format("<X509IssuerName>{0}</X509IssuerName>", str3));
+            spWs.AppendLine(string.Format("<X509SerialNumber>{0}</X509SerialNumber>", str4));
+            spWs.AppendLine("</X509IssuerSerial>");
+            spWs.AppendLine(string.Format("<X509Certificate>{0}</X509Certificate>", str5));
+            spWs.AppendLine("</X509Data>");
+            spWs.AppendLine("</KeyInfo>");
+            spWs.AppendLine("</Signature>");
         }
 
         /// <summary>
@@ -631,28 +631,28 @@ namespace ConnectorSATCore.BusinessLayer
             string x509SerialNumber = uuidRequest.Signature.KeyInfo.X509Data.X509IssuerSerial.X509SerialNumber;
             string str3 = Convert.ToBase64String(uuidRequest.Signature.KeyInfo.X509Data.X509Certificate, 0, uuidRequest.Signature.KeyInfo.X509Data.X509Certificate.Length);
             spWs.AppendLine(string.Format("<Signature xmlns=\"http://www.w3.org/2000/09/xmldsig#\">"));
-            spWs.AppendLine(string.Format("<SignedInfo>"));
+            spWs.AppendLine("<SignedInfo>");
             spWs.AppendLine(string.Format("<CanonicalizationMethod Algorithm=\"http://www.w3.org/TR/2001/REC-xml-c14n20010315\"/>"));
             spWs.AppendLine(string.Format("<SignatureMethod Algorithm=\"http://www.w3.org/2000/09/xmldsig#rsa-sha1\"/>"));
             spWs.AppendLine(string.Format("<Reference URI=\"\">"));
-            spWs.AppendLine(string.Format("<Transforms>"));
+            spWs.AppendLine("<Transforms>");
             spWs.AppendLine(string.Format("<Transform Algorithm=\"http://www.w3.org/2000/09/xmldsig#envelopedsignature\"/>"));
-            spWs.AppendLine(string.Format("</Transforms>"));
+            spWs.AppendLine("</Transforms>");
             spWs.AppendLine(string.Format("<DigestMethod Algorithm=\"http://www.w3.org/2000/09/xmldsig#sha1\"/>"));
-            spWs.AppendLine(string.Format("<DigestValue>{0}</DigestValue>", (object)str1));
-            spWs.AppendLine(string.Format("</Reference>"));
-            spWs.AppendLine(string.Format("</SignedInfo>"));
-            spWs.AppendLine(string.Format("<SignatureValue>{0}</SignatureValue>", (object)str2));
-            spWs.AppendLine(string.Format("<KeyInfo>"));
-            spWs.AppendLine(string.Format("<X509Data>"));
-            spWs.AppendLine(string.Format("<X509IssuerSerial>"));
-            spWs.AppendLine(string.Format("<X509IssuerName>{0}</X509IssuerName>", (object)x509IssuerName));
-            spWs.AppendLine(string.Format("<X509SerialNumber>{0}</X509SerialNumber>", (object)x509SerialNumber));
-            spWs.AppendLine(string.Format("</X509IssuerSerial>"));
-            spWs.AppendLine(string.Format("<X509Certificate>{0}</X509Certificate>", (object)str3));
-            spWs.AppendLine(string.Format("</X509Data>"));
-            spWs.AppendLine(string.Format("</KeyInfo>"));            
-            spWs.AppendLine(string.Format("</Signature>"));
+            spWs.AppendLine(string.Format("<DigestValue>{0}</DigestValue>", str1));
+            spWs.AppendLine("</Reference>");
+            spWs.AppendLine("</SignedInfo>");
+            spWs.AppendLine(string.Format("<SignatureValue>{0}</SignatureValue>", str2));
+            spWs.AppendLine("<KeyInfo>");
+            spWs.AppendLine("<X509Data>");
+            spWs.AppendLine("<X509IssuerSerial>");
+            spWs.AppendLine(string.Format("<X509IssuerName>{0}</X509IssuerName>", x509IssuerName));
+            spWs.AppendLine(string.Format("<X509SerialNumber>{0}</X509SerialNumber>", x509SerialNumber));
+            spWs.AppendLine("</X509IssuerSerial>");
+            spWs.AppendLine(string.Format("<X509Certificate>{0}</X509Certificate>", str3));
+            spWs.AppendLine("</X509Data>");
+            spWs.AppendLine("</KeyInfo>");            
+            spWs.AppendLine("</Signature>");
         }
 
         /// <summary>
@@ -849,7 +849,7 @@ namespace ConnectorSATCore.BusinessLayer
                 {
                     HttpRequestMessageProperty requestMessageProperty = new HttpRequestMessageProperty();
                     requestMessageProperty.Headers["Authorization"] = "WRAP access_token=\"" + token + "\"";
-                    OperationContext.Current.OutgoingMessageProperties[HttpRequestMessageProperty.Name] = (object)requestMessageProperty;
+                    OperationContext.Current.OutgoingMessageProperties[HttpRequestMessageProperty.Name] = requestMessageProperty;
                     response = carpDescSateliteClient.VerificaSolicitudDescarga(request);
                 }
                 if (response == null)
@@ -885,7 +885,7 @@ namespace ConnectorSATCore.BusinessLayer
             {
                 // On failure the exception itself is passed as the event sender, and the method
                 // returns null, not an object carrying an error code.
-                OnRequestError?.Invoke((object)ex, ex.Message);
+                OnRequestError?.Invoke(ex, ex.Message);
                 return (IVerificacion)null;
             }
         }
@@ -1060,7 +1060,7 @@ namespace ConnectorSATCore.BusinessLayer
             }
             catch (Exception ex)
             {
-                OnRequestError?.Invoke((object)ex, ex.Message);
+                OnRequestError?.Invoke(ex, ex.Message);
                 return (IVerificacion)null;
             }
         }
@@ -1197,7 +1197,7 @@ namespace ConnectorSATCore.BusinessLayer
             wsRequestInfo.CustomHttpRequest.UserAgent = "RalleNia";
             wsRequestInfo.CustomHttpRequest.Method = "POST";
             wsRequestInfo.CustomHttpRequest.Headers.Add("SOAPAction", "http://DescargaMasivaTerceros.sat.gob.mx/IVerificaSolicitudDescargaService/VerificaSolicitudDescarga");
-            wsRequestInfo.CustomHttpRequest.Headers.Add("Authorization", string.Format("WRAP access_token=\"{0}\"", (object)token));
+            wsRequestInfo.CustomHttpRequest.Headers.Add("Authorization", string.Format("WRAP access_token=\"{0}\"", token));
             wsRequestInfo.CustomHttpRequest.ContentType = "text/xml;charset=\"utf-8\"";
             wsRequestInfo.CustomHttpRequest.Accept = "text/xml";
             wsRequestInfo.CustomHttpRequest.Timeout = 3600000;
@@ -1206,15 +1206,15 @@ namespace ConnectorSATCore.BusinessLayer
             // This envelope binds the "des" prefix to the service namespace, and the operation
             // elements below use that prefix.
             spWs.AppendLine(string.Format("<soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\" xmlns:des=\"http://DescargaMasivaTerceros.sat.gob.mx\" xmlns:xd=\"http://www.w3.org/2000/09/xmldsig#\">")); 
-            spWs.AppendLine(string.Format("<soap:Body>"));
-            spWs.AppendLine(string.Format("<des:VerificaSolicitudDescarga>"));            
+            spWs.AppendLine("<soap:Body>");
+            spWs.AppendLine("<des:VerificaSolicitudDescarga>");            
             // IdSolicitud is written unescaped. Only "&" in RfcSolicitante is escaped.
-            spWs.AppendLine(string.Format("<des:solicitud IdSolicitud=\"{0}\" RfcSolicitante=\"{1}\">", (object)request.IdSolicitud, (object)request.RfcSolicitante.Replace("&", "&amp;")));
+            spWs.AppendLine(string.Format("<des:solicitud IdSolicitud=\"{0}\" RfcSolicitante=\"{1}\">", request.IdSolicitud, request.RfcSolicitante.Replace("&", "&amp;")));
             this.AppendSignatureToBodyVerify(ref spWs, request);
-            spWs.AppendLine(string.Format("</des:solicitud>"));
-            spWs.AppendLine(string.Format("</des:VerificaSolicitudDescarga>"));
-            spWs.AppendLine(string.Format("</soap:Body>"));
-            spWs.AppendLine(string.Format("</soap:Envelope>"));
+            spWs.AppendLine("</des:solicitud>");
+            spWs.AppendLine("</des:VerificaSolicitudDescarga>");
+            spWs.AppendLine("</soap:Body>");
+            spWs.AppendLine("</soap:Envelope>");
             string str3 = spWs.ToString();
             wsRequestInfo.CustomSoapRequestString = str3;
             return wsRequestInfo;
@@ -1232,28 +1232,28 @@ namespace ConnectorSATCore.BusinessLayer
             string x509SerialNumber = request.Signature.KeyInfo.X509Data.X509IssuerSerial.X509SerialNumber;
             string str3 = Convert.ToBase64String(request.Signature.KeyInfo.X509Data.X509Certificate, 0, request.Signature.KeyInfo.X509Data.X509Certificate.Length);
             spWs.AppendLine(string.Format("<Signature xmlns=\"http://www.w3.org/2000/09/xmldsig#\">"));
-            spWs.AppendLine(string.Format("<SignedInfo>"));
+            spWs.AppendLine("<SignedInfo>");
             spWs.AppendLine(string.Format("<CanonicalizationMethod Algorithm=\"http://www.w3.org/TR/2001/REC-xml-c14n20010315\"/>"));
             spWs.AppendLine(string.Format("<SignatureMethod Algorithm=\"http://www.w3.org/2000/09/xmldsig#rsa-sha1\"/>"));
             spWs.AppendLine(string.Format("<Reference URI=\"\">"));
-            spWs.AppendLine(string.Format("<Transforms>"));
+            spWs.AppendLine("<Transforms>");
             spWs.AppendLine(string.Format("<Transform Algorithm=\"http://www.w3.org/2000/09/xmldsig#envelopedsignature\"/>"));
-            spWs.AppendLine(string.Format("</Transforms>"));
+            spWs.AppendLine("</Transforms>");
             spWs.AppendLine(string.Format("<DigestMethod Algorithm=\"http://www.w3.org/2000/09/xmldsig#sha1\"/>"));
-            spWs.AppendLine(string.Format("<DigestValue>{0}</DigestValue>", (object)str1));
-            spWs.AppendLine(string.Format("</Reference>"));
-            spWs.AppendLine(string.Format("</SignedInfo>"));
-            spWs.AppendLine(string.Format("<SignatureValue>{0}</SignatureValue>", (object)str2));
-            spWs.AppendLine(string.Format("<KeyInfo>"));
-            spWs.AppendLine(string.Format("<X509Data>"));
-            spWs.AppendLine(string.Format("<X509IssuerSerial>"));
-            spWs.AppendLine(string.Format("<X509IssuerName>{0}</X509IssuerName>", (object)x509IssuerName));
-            spWs.AppendLine(string.Format("<X509SerialNumber>{0}</X509SerialNumber>", (object)x509SerialNumber));
-            spWs.AppendLine(string.Format("</X509IssuerSerial>"));
-            spWs.AppendLine(string.Format("<X509Certificate>{0}</X509Certificate>", (object)str3));
-            spWs.AppendLine(string.Format("</X509Data>"));
-            spWs.AppendLine(string.Format("</KeyInfo>"));
-            spWs.AppendLine(string.Format("</Signature>"));
+            spWs.AppendLine(string.Format("<DigestValue>{0}</DigestValue>", str1));
+            spWs.AppendLine("</Reference>");
+            spWs.AppendLine("</SignedInfo>");
+            spWs.AppendLine(string.Format("<SignatureValue>{0}</SignatureValue>", str2));
+            spWs.AppendLine("<KeyInfo>");
+            spWs.AppendLine("<X509Data>");
+            spWs.AppendLine("<X509IssuerSerial>");
+            spWs.AppendLine(string.Format("<X509IssuerName>{0}</X509IssuerName>", x509IssuerName));
+            spWs.AppendLine(string.Format("<X509SerialNumber>{0}</X509SerialNumber>", x509SerialNumber));
+            spWs.AppendLine("</X509IssuerSerial>");
+            spWs.AppendLine(string.Format("<X509Certificate>{0}</X509Certificate>", str3));
+            spWs.AppendLine("</X509Data>");
+            spWs.AppendLine("</KeyInfo>");
+            spWs.AppendLine("</Signature>");
         }
 
         /// <summary>
@@ -1352,13 +1352,13 @@ namespace ConnectorSATCore.BusinessLayer
                         throw new Exception("No se obtuvo la respuesta de la solicitud");
                     // The file name is the package id with ".zip". File.Create overwrites an
                     // existing file of that name.
-                    string str1 = string.Format("{0}.zip", (object)iPaquete.IdPaquete);
+                    string str1 = string.Format("{0}.zip", iPaquete.IdPaquete);
                     string str2 = Path.Combine(path, str1);
 
                     // Only a "5000" status carries a package; any other status is reported in
                     // ErrorMssgOutput and no zip is written.
                     if (responseSat.respuesta.CodEstatus != "5000")
-                        throw new Exception(string.Format("No se pudo obtener el IdPaquete {0}.{3} CodEstatus:{1} {3} Mensaje:{2}| {3}", (object)iPaquete.IdPaquete, responseSat.respuesta.CodEstatus, responseSat.respuesta.Mensaje, (object)Environment.NewLine));
+                        throw new Exception(string.Format("No se pudo obtener el IdPaquete {0}.{3} CodEstatus:{1} {3} Mensaje:{2}| {3}", iPaquete.IdPaquete, responseSat.respuesta.CodEstatus, responseSat.respuesta.Mensaje, Environment.NewLine));
                     FileStream fileStream = File.Create(str2);
                     responseSat.Paquete.CopyTo((Stream)fileStream);
                     fileStream.Close();
@@ -1496,22 +1496,22 @@ namespace ConnectorSATCore.BusinessLayer
             wsRequestInfo.CustomHttpRequest.UserAgent = "RalleNia";
             wsRequestInfo.CustomHttpRequest.Method = "POST";
             wsRequestInfo.CustomHttpRequest.Headers.Add("SOAPAction", "http://DescargaMasivaTerceros.sat.gob.mx/IDescargaMasivaTercerosService/Descargar");
-            wsRequestInfo.CustomHttpRequest.Headers.Add("Authorization", string.Format("WRAP access_token=\"{0}\"", (object)token));
+            wsRequestInfo.CustomHttpRequest.Headers.Add("Authorization", string.Format("WRAP access_token=\"{0}\"", token));
             wsRequestInfo.CustomHttpRequest.ContentType = "text/xml;charset=\"utf-8\"";
             wsRequestInfo.CustomHttpRequest.Accept = "text/xml";
             wsRequestInfo.CustomHttpRequest.Timeout = 3600000;
             StringBuilder spWs = new StringBuilder();
             spWs.AppendLine(string.Format("<?xml version=\"1.0\" encoding=\"utf - 8\"?>"));
             spWs.AppendLine(string.Format("<soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\" xmlns:des=\"http://DescargaMasivaTerceros.sat.gob.mx\" xmlns:xd=\"http://www.w3.org/2000/09/xmldsig#\">"));
-            spWs.AppendLine(string.Format("<soap:Body>"));
-            spWs.AppendLine(string.Format("<des:PeticionDescargaMasivaTercerosEntrada>"));
+            spWs.AppendLine("<soap:Body>");
+            spWs.AppendLine("<des:PeticionDescargaMasivaTercerosEntrada>");
             // The des:peticionDescarga tag is closed here, so the signature becomes its child.
-            spWs.AppendLine(string.Format("<des:peticionDescarga IdPaquete=\"{0}\" RfcSolicitante=\"{1}\">", (object)request.IdPaquete, (object)request.RfcSolicitante.Replace("&", "&amp;")));
+            spWs.AppendLine(string.Format("<des:peticionDescarga IdPaquete=\"{0}\" RfcSolicitante=\"{1}\">", request.IdPaquete, request.RfcSolicitante.Replace("&", "&amp;")));
             this.AppendSignatureToBodyDownload(ref spWs, request);
-            spWs.AppendLine(string.Format("</des:peticionDescarga>"));
-            spWs.AppendLine(string.Format("</des:PeticionDescargaMasivaTercerosEntrada>"));
-            spWs.AppendLine(string.Format("</soap:Body>"));
-            spWs.AppendLine(string.Format("</soap:Envelope>"));
+            spWs.AppendLine("</des:peticionDescarga>");
+            spWs.AppendLine("</des:PeticionDescargaMasivaTercerosEntrada>");
+            spWs.AppendLine("</soap:Body>");
+            spWs.AppendLine("</soap:Envelope>");
             string str3 = spWs.ToString();
             wsRequestInfo.CustomSoapRequestString = str3;
             return wsRequestInfo;
@@ -1529,28 +1529,28 @@ namespace ConnectorSATCore.BusinessLayer
             string x509SerialNumber = request.Signature.KeyInfo.X509Data.X509IssuerSerial.X509SerialNumber;
             string str3 = Convert.ToBase64String(request.Signature.KeyInfo.X509Data.X509Certificate, 0, request.Signature.KeyInfo.X509Data.X509Certificate.Length);
             spWs.AppendLine(string.Format("<Signature xmlns=\"http://www.w3.org/2000/09/xmldsig#\">"));
-            spWs.AppendLine(string.Format("<SignedInfo>"));
+            spWs.AppendLine("<SignedInfo>");
             spWs.AppendLine(string.Format("<CanonicalizationMethod Algorithm=\"http://www.w3.org/TR/2001/REC-xml-c14n20010315\"/>"));
             spWs.AppendLine(string.Format("<SignatureMethod Algorithm=\"http://www.w3.org/2000/09/xmldsig#rsa-sha1\"/>"));
             spWs.AppendLine(string.Format("<Reference URI=\"\">"));
-            spWs.AppendLine(string.Format("<Transforms>"));
+            spWs.AppendLine("<Transforms>");
             spWs.AppendLine(string.Format("<Transform Algorithm=\"http://www.w3.org/2000/09/xmldsig#envelopedsignature\"/>"));
-            spWs.AppendLine(string.Format("</Transforms>"));
+            spWs.AppendLine("</Transforms>");
             spWs.AppendLine(string.Format("<DigestMethod Algorithm=\"http://www.w3.org/2000/09/xmldsig#sha1\"/>"));
-            spWs.AppendLine(string.Format("<DigestValue>{0}</DigestValue>", (object)str1));
-            spWs.AppendLine(string.Format("</Reference>"));
-            spWs.AppendLine(string.Format("</SignedInfo>"));
-            spWs.AppendLine(string.Format("<SignatureValue>{0}</SignatureValue>", (object)str2));
-            spWs.AppendLine(string.Format("<KeyInfo>"));
-            spWs.AppendLine(string.Format("<X509Data>"));
-            spWs.AppendLine(string.Format("<X509IssuerSerial>"));
-            spWs.AppendLine(string.Format("<X509IssuerName>{0}</X509IssuerName>", (object)x509IssuerName));
-            spWs.AppendLine(string.Format("<X509SerialNumber>{0}</X509SerialNumber>", (object)x509SerialNumber));
-            spWs.AppendLine(string.Format("</X509IssuerSerial>"));
-            spWs.AppendLine(string.Format("<X509Certificate>{0}</X509Certificate>", (object)str3));
-            spWs.AppendLine(string.Format("</X509Data>"));
-            spWs.AppendLine(string.Format("</KeyInfo>"));
-            spWs.AppendLine(string.Format("</Signature>"));
+            spWs.AppendLine(string.Format("<DigestValue>{0}</DigestValue>", str1));
+            spWs.AppendLine("</Reference>");
+            spWs.AppendLine("</SignedInfo>");
+            spWs.AppendLine(string.Format("<SignatureValue>{0}</SignatureValue>", str2));
+            spWs.AppendLine("<KeyInfo>");
+            spWs.AppendLine("<X509Data>");
+            spWs.AppendLine("<X509IssuerSerial>");
+            spWs.AppendLine(string.Format("<X509IssuerName>{0}</X509IssuerName>", x509IssuerName));
+            spWs.AppendLine(string.Format("<X509SerialNumber>{0}</X509SerialNumber>", x509SerialNumber));
+            spWs.AppendLine("</X509IssuerSerial>");
+            spWs.AppendLine(string.Format("<X509Certificate>{0}</X509Certificate>", str3));
+            spWs.AppendLine("</X509Data>");
+            spWs.AppendLine("</KeyInfo>");
+            spWs.AppendLine("</Signature>");
         }
 
         /// <summary>
@@ -1651,18 +1651,18 @@ namespace ConnectorSATCore.BusinessLayer
                         {
                             HttpRequestMessageProperty requestMessageProperty = new HttpRequestMessageProperty();
                             requestMessageProperty.Headers["Authorization"] = "WRAP access_token=\"" + token + "\"";
-                            OperationContext.Current.OutgoingMessageProperties[HttpRequestMessageProperty.Name] = (object)requestMessageProperty;
+                            OperationContext.Current.OutgoingMessageProperties[HttpRequestMessageProperty.Name] = requestMessageProperty;
                             Stream Paquete;
                             Downloader.RespuestaDescargaMasivaTerceros Respuesta = carpUnativoClient.Descargar(request, out Paquete);
                             if (Respuesta == null)
-                                throw new Exception(string.Format("No se pudo obtener respuesta del IdPaquete {0}|{1}", (object)paquete.IdPaquete, (object)Environment.NewLine));
+                                throw new Exception(string.Format("No se pudo obtener respuesta del IdPaquete {0}|{1}", paquete.IdPaquete, Environment.NewLine));
                             if (Paquete == null)
-                                throw new Exception(string.Format("No se pudo obtener el archivo zip del IdPaquete {0}|{1}", (object)paquete.IdPaquete, (object)Environment.NewLine));
+                                throw new Exception(string.Format("No se pudo obtener el archivo zip del IdPaquete {0}|{1}", paquete.IdPaquete, Environment.NewLine));
                             // Any status other than "5000" skips the save, and the package is
                             // reported only in ErrorMssgOutput.
                             if (Respuesta.CodEstatus != "5000")
-                                throw new Exception(string.Format("No se pudo obtener el IdPaquete {0}.|{3} CodEstatus:{1} |{3} Mensaje:{2}| {3}", (object)paquete.IdPaquete, Respuesta.CodEstatus, Respuesta.Mensaje, (object)Environment.NewLine));
-                            string str1 = string.Format("{0}.zip", (object)paquete.IdPaquete);
+                                throw new Exception(string.Format("No se pudo obtener el IdPaquete {0}.|{3} CodEstatus:{1} |{3} Mensaje:{2}| {3}", paquete.IdPaquete, Respuesta.CodEstatus, Respuesta.Mensaje, Environment.NewLine));
+                            string str1 = string.Format("{0}.zip", paquete.IdPaquete);
                             string str2 = Path.Combine(path, str1);
                             // Each zip is saved as "<folder>\<IdPaquete>.zip". An existing file is
                             // overwritten.
@@ -1723,20 +1723,20 @@ namespace ConnectorSATCore.BusinessLayer
                     {
                         HttpRequestMessageProperty requestMessageProperty = new HttpRequestMessageProperty();
                         requestMessageProperty.Headers["Authorization"] = "WRAP access_token=\"" + token + "\"";
-                        OperationContext.Current.OutgoingMessageProperties[HttpRequestMessageProperty.Name] = (object)requestMessageProperty;
+                        OperationContext.Current.OutgoingMessageProperties[HttpRequestMessageProperty.Name] = requestMessageProperty;
                         Stream Paquete;
                         Downloader.RespuestaDescargaMasivaTerceros Respuesta = carpUnativoClient.Descargar(request, out Paquete);
                         if (Respuesta == null)
-                            throw new Exception(string.Format("No se pudo obtener respuesta del IdPaquete {0}|{1}", (object)iPaquete.IdPaquete, (object)Environment.NewLine));
+                            throw new Exception(string.Format("No se pudo obtener respuesta del IdPaquete {0}|{1}", iPaquete.IdPaquete, Environment.NewLine));
                         if (Paquete == null)
-                            throw new Exception(string.Format("No se pudo obtener el archivo zip del IdPaquete {0}|{1}", (object)iPaquete.IdPaquete, (object)Environment.NewLine));
+                            throw new Exception(string.Format("No se pudo obtener el archivo zip del IdPaquete {0}|{1}", iPaquete.IdPaquete, Environment.NewLine));
                         // The failing status is copied onto SolicitudInfo before the throw, so the
                         // caller can read it even though the result is null.
                         if (Respuesta.CodEstatus != "5000")
                             SolicitudInfo.CodEstatus = Respuesta.CodEstatus;                        
                         if (Respuesta.CodEstatus != "5000")
-                            throw new Exception(string.Format("No se pudo obtener el IdPaquete {0}.{3} CodEstatus:{1} {3} Mensaje:{2}| {3}", (object)iPaquete.IdPaquete, Respuesta.CodEstatus, Respuesta.Mensaje, (object)Environment.NewLine));
-                        string str1 = string.Format("{0}.zip", (object)iPaquete.IdPaquete);
+                            throw new Exception(string.Format("No se pudo obtener el IdPaquete {0}.{3} CodEstatus:{1} {3} Mensaje:{2}| {3}", iPaquete.IdPaquete, Respuesta.CodEstatus, Respuesta.Mensaje, Environment.NewLine));
+                        string str1 = string.Format("{0}.zip", iPaquete.IdPaquete);
                         string str2 = Path.Combine(path, str1);
                         FileStream fileStream = File.Create(str2);
                         Paquete.CopyTo((Stream)fileStream);
@@ -1856,7 +1856,7 @@ namespace ConnectorSATCore.BusinessLayer
             // ServicePointManager is process-wide, so this callback applies to every HTTPS
             // connection in the process. It accepts a server certificate only when there are no
             // policy errors.
-            ServicePointManager.ServerCertificateValidationCallback = (RemoteCertificateValidationCallback)((s, certificate, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None);
+            ServicePointManager.ServerCertificateValidationCallback = (s, certificate, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None;
             // MachineKeySet stores the private key in the machine key store only while this object
             // is held; it is released once the token has been obtained.
             var certx509 = new X509Certificate2(FileName, Pass, X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable);
@@ -1923,7 +1923,7 @@ namespace ConnectorSATCore.BusinessLayer
         /// </summary>
         public string CreateTagForm(string _TextForm, string code)
         {
-            string title = string.Format("{0}|[{1}]", (object)_TextForm, (object)code);
+            string title = string.Format("{0}|[{1}]", _TextForm, code);
             foreach (Process process in Process.GetProcessesByName("Auditanet"))
             {
                 // FindWindow searches by title only, so the loop variable is unused. The loop only
