@@ -72,7 +72,7 @@ namespace CFDI.Draberex.Core.Global
         {
           Directory.CreateDirectory(path);
         }
-        var fileName = Path.Combine(path, string.Format("Process_Log.txt"));
+        var fileName = Path.Combine(path, "Process_Log.txt");
 
         var s = $"{timeClock} - {Message}{Environment.NewLine}";
         File.AppendAllText(fileName, s);

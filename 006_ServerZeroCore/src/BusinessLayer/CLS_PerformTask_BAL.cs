@@ -391,7 +391,7 @@ namespace ServerZeroCore.BusinessLayer
                 {
                     if (string.IsNullOrWhiteSpace(Response.Data))
                     {
-                        throw new Exception(string.Format("No se recibió el Id del proceso ejecutado."));
+                        throw new Exception("No se recibió el Id del proceso ejecutado.");
                     }
                     try
                     {

@@ -193,7 +193,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.Declaracion
         {
             try
             {
-                return GetDatatableWithTransaction(string.Format("EXEC usp_RPT_GET_IVA_CFDI_STRUCTURE"));
+                return GetDatatableWithTransaction("EXEC usp_RPT_GET_IVA_CFDI_STRUCTURE");
             }
             catch (Exception ex)
             {

@@ -186,7 +186,7 @@ namespace CFDI.Draberex.Core.BusinessLayer.SATWSProcess
                         // timeout is in seconds.
                         using (SqlCommand command = new SqlCommand("EXEC [dbo].[SP_BulkInsertMetadata] @Iniciales, 'gMetadatosSAT'", connection) { CommandTimeout = 9999 })
                         {
-                            command.Parameters.AddWithValue("@Iniciales", (object)GLOBAL.gUsuario.Iniciales ?? string.Empty);
+                            command.Parameters.AddWithValue("@Iniciales", GLOBAL.gUsuario.Iniciales ?? string.Empty);
                             using (SqlDataAdapter adapter = new SqlDataAdapter(command))
                             {
                                 adapter.Fill(_result);
