@@ -669,12 +669,9 @@ namespace ReaderCFDI.Loader
                         {
                             foreach (Nomina11.DeduccionEntity deduccionEntity in nominaEntity.DeduccionesEntity.DeduccionEntity)
                             {
-                                DataRow drnew = gRecibos.NewRow();
-
-                                // FillRowInfo gets its own fresh row, so the row created just
-                                // above is replaced and never added. Only the returned row is
-                                // filled and added.
-                                drnew = FillRowInfo(Comprobante, nominaEntity, gRecibos.NewRow(), UUID);
+                                // FillRowInfo fills a fresh row; only the returned row is
+                                // added.
+                                DataRow drnew = FillRowInfo(Comprobante, nominaEntity, gRecibos.NewRow(), UUID);
 
                                 drnew["TipoMovimiento"] = "D";
                                 drnew["TipoPercepcion_Deduccion"] = deduccionEntity.TipoDeduccion;
@@ -698,9 +695,7 @@ namespace ReaderCFDI.Loader
                         {
                             foreach (Nomina11.PercepcionEntity percepcionEntity in nominaEntity.PercepcionesEntity.PersepcionEntity)
                             {
-                                DataRow drnew = gRecibos.NewRow();
-
-                                drnew = FillRowInfo(Comprobante, nominaEntity, gRecibos.NewRow(), UUID);
+                                DataRow drnew = FillRowInfo(Comprobante, nominaEntity, gRecibos.NewRow(), UUID);
 
                                 drnew["TipoMovimiento"] = "P";
                                 drnew["TipoPercepcion_Deduccion"] = percepcionEntity.TipoPercepcion;
@@ -719,12 +714,10 @@ namespace ReaderCFDI.Loader
                     {
                         foreach (Nomina11.HoraExtraEntity horaExtraEntity in nominaEntity.HorasExtraEntity)
                         {
-                            DataRow drnew = gRecibos.NewRow();
-
                             // Overtime rows fill only the overtime columns.
                             // TipoPercepcion_Deduccion, Concepto, Clave and the amounts keep
                             // whatever FillRowInfo set.
-                            drnew = FillRowInfo(Comprobante, nominaEntity, gRecibos.NewRow(), UUID);
+                            DataRow drnew = FillRowInfo(Comprobante, nominaEntity, gRecibos.NewRow(), UUID);
 
                             drnew["TipoMovimiento"] = "H";
                             drnew["DiasHorasExtra"] = horaExtraEntity.Dias;
@@ -741,11 +734,9 @@ namespace ReaderCFDI.Loader
                     {
                         foreach (Nomina11.IncapacidadEntity incapacidadEntity in nominaEntity.IncapacidadEntity)
                         {
-                            DataRow drnew = gRecibos.NewRow();
-
                             // Disability rows carry only discount, days and type beyond the shared
                             // receipt data.
-                            drnew = FillRowInfo(Comprobante, nominaEntity, gRecibos.NewRow(), UUID);
+                            DataRow drnew = FillRowInfo(Comprobante, nominaEntity, gRecibos.NewRow(), UUID);
 
                             drnew["TipoMovimiento"] = "I";
                             drnew["DescuentoIncapacidad"] = incapacidadEntity.Descuento;

@@ -472,8 +472,7 @@ namespace ReaderCFDI.Loader
                     {
                         foreach (CFDlibSerializer.Entities.Nomina12.SubContratacionEntity sub in item.Receptor.SubContrataciones)
                         {
-                            DataRow dr = dt.NewRow();
-                            dr = FillRowInfoNomina12(Comprobante, item, dt.NewRow(), UUID);
+                            DataRow dr = FillRowInfoNomina12(Comprobante, item, dt.NewRow(), UUID);
                             dr["SubRFCLabora"] = sub.RfcLabora;
                             dr["SubPorcentajeTiempo"] = sub.PorcentajeTiempo;
 
@@ -493,8 +492,7 @@ namespace ReaderCFDI.Loader
 
                             foreach (CFDlibSerializer.Entities.Nomina12.DeduccionEntity ded in item.Deducciones.Deducciones)
                             {
-                                DataRow dr = dt.NewRow();
-                                dr = FillRowInfoNomina12(Comprobante, item, dt.NewRow(), UUID);
+                                DataRow dr = FillRowInfoNomina12(Comprobante, item, dt.NewRow(), UUID);
                                 dr["TipoMovimiento"] = "D";
                                 dr["TipoPercepcion_Deduccion"] = ded.TipoDeduccion;
                                 dr["Clave"] = ded.Clave;
@@ -516,8 +514,7 @@ namespace ReaderCFDI.Loader
                         {
                             foreach (CFDlibSerializer.Entities.Nomina12.PercepcionEntity per in item.Percepciones.Percepciones)
                             {
-                                DataRow dr = dt.NewRow();
-                                dr = FillRowInfoNomina12(Comprobante, item, dt.NewRow(), UUID);
+                                DataRow dr = FillRowInfoNomina12(Comprobante, item, dt.NewRow(), UUID);
                                 dr["TipoMovimiento"] = "P";
                                 dr["TipoPercepcion_Deduccion"] = per.TipoPercepcion;
                                 dr["Clave"] = per.Clave;
@@ -543,8 +540,7 @@ namespace ReaderCFDI.Loader
                                 {
                                     foreach (CFDlibSerializer.Entities.Nomina12.HorasExtraEntity hsExtra in per.HorasExtra)
                                     {
-                                        DataRow dr2 = dt.NewRow();
-                                        dr2 = FillRowInfoNomina12(Comprobante, item, dt.NewRow(), UUID);
+                                        DataRow dr2 = FillRowInfoNomina12(Comprobante, item, dt.NewRow(), UUID);
                                         dr2["TipoPercepcion_Deduccion"] = per.TipoPercepcion;
                                         dr2["Clave"] = per.Clave;
                                         dr2["Concepto"] = per.Concepto;
@@ -565,8 +561,7 @@ namespace ReaderCFDI.Loader
                                 // and one JubilacionPensionRetiro, the table gets one J row.
                                 if (item.Percepciones.JubilacionPensionRetiro != null && ReferenceEquals(per, item.Percepciones.Percepciones.First()))
                                 {
-                                    DataRow dr2 = dt.NewRow();
-                                    dr2 = FillRowInfoNomina12(Comprobante, item, dt.NewRow(), UUID);
+                                    DataRow dr2 = FillRowInfoNomina12(Comprobante, item, dt.NewRow(), UUID);
                                     dr2["TipoMovimiento"] = "J";
                                     dr2["JubTotalPagado"] = (item.Percepciones.JubilacionPensionRetiro.TotalUnaExhibicion == 0 ? 0 : item.Percepciones.JubilacionPensionRetiro.TotalUnaExhibicion);
                                     dr2["JubTotalParcialidad"] = item.Percepciones.JubilacionPensionRetiro.TotalParcialidad == 0 ? 0 : item.Percepciones.JubilacionPensionRetiro.TotalParcialidad;
@@ -581,8 +576,7 @@ namespace ReaderCFDI.Loader
                                 // The S row therefore appears once.
                                 if (item.Percepciones.SeparacionIndemnizacion != null && ReferenceEquals(per, item.Percepciones.Percepciones.First()))
                                 {
-                                    DataRow dr2 = dt.NewRow();
-                                    dr2 = FillRowInfoNomina12(Comprobante, item, dt.NewRow(), UUID);
+                                    DataRow dr2 = FillRowInfoNomina12(Comprobante, item, dt.NewRow(), UUID);
                                     dr2["TipoMovimiento"] = "S";
                                     dr2["SepTotalPagado"] = item.Percepciones.SeparacionIndemnizacion.TotalPagado == 0 ? 0 : item.Percepciones.SeparacionIndemnizacion.TotalPagado;
                                     dr2["SepNumAniosServicio"] = item.Percepciones.SeparacionIndemnizacion.NumAñosServicio == 0 ? 0 : item.Percepciones.SeparacionIndemnizacion.NumAñosServicio;
@@ -606,8 +600,7 @@ namespace ReaderCFDI.Loader
                         {
                             foreach (CFDlibSerializer.Entities.Nomina12.OtroPagoEntity oPag in item.OtrosPagos)
                             {
-                                DataRow dr = dt.NewRow();
-                                dr = FillRowInfoNomina12(Comprobante, item, dt.NewRow(), UUID);
+                                DataRow dr = FillRowInfoNomina12(Comprobante, item, dt.NewRow(), UUID);
                                 dr["TipoMovimiento"] = "O";
                                 dr["TipoOtroPago"] = oPag.TipoOtroPago;
                                 dr["OtroPagoClave"] = oPag.Clave;
@@ -639,8 +632,7 @@ namespace ReaderCFDI.Loader
                         {
                             foreach (CFDlibSerializer.Entities.Nomina12.IncapacidadEntity inc in item.Incapacidades)
                             {
-                                DataRow dr = dt.NewRow();
-                                dr = FillRowInfoNomina12(Comprobante, item, dt.NewRow(), UUID);
+                                DataRow dr = FillRowInfoNomina12(Comprobante, item, dt.NewRow(), UUID);
                                 dr["TipoMovimiento"] = "I";
                                 dr["DiasIncapacidad"] = inc.DiasIncapacidad;
                                 dr["TipoIncapacidad"] = inc.TipoIncapacidad;
