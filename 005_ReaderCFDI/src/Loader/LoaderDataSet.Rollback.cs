@@ -570,16 +570,16 @@ namespace ReaderCFDI.Loader
                             foreach (DataRow row in result)
                             {
                                 DataRow[] result2 = data.Tables["gComprobanteENC"].Select(string.Format("{0} = {1}", "IdgMaestra", row["NUM_DOC"]));
-                                int IdComprobanteENunLight = 0;
+                                int IdComprobanteENC = 0;
                                 if (result2 != null)
                                 {
                                     if (result2.Length > 0)
                                     {
-                                        IdComprobanteENunLight = Convert.ToInt32(result2[0]["NUM_DOC"]);
+                                        IdComprobanteENC = Convert.ToInt32(result2[0]["NUM_DOC"]);
                                     }
                                 }
 
-                                DataRow[] result3 = data.Tables["gRecibos"].Select(string.Format("{0} = {1}", "ComprobanteId", IdComprobanteENunLight));
+                                DataRow[] result3 = data.Tables["gRecibos"].Select(string.Format("{0} = {1}", "ComprobanteId", IdComprobanteENC));
                                 if (result3 != null)
                                 {
                                     if (result3.Length > 0)
@@ -593,7 +593,7 @@ namespace ReaderCFDI.Loader
 
                                 // As at level 10, each matched row is then cleared through step 9
                                 // with remove set to true.
-                                RemoveRowTablesBulk(Convert.ToInt32(row["NUM_DOC"]), IdComprobanteENunLight,
+                                RemoveRowTablesBulk(Convert.ToInt32(row["NUM_DOC"]), IdComprobanteENC,
                                     LevelOfRemove == 11 ? 9 : LevelOfRemove - 1, true);
 
                             }
