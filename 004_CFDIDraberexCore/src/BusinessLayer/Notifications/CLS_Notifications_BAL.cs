@@ -231,8 +231,6 @@ namespace CFDI.Draberex.Core.BusinessLayer.Notifications
                             if (addReceivers)
                             {
                                 emails = new List<string>(_baseEmails);
-                                if (emails == null)
-                                    emails = new List<string>();
 
                                 // Single quotes are doubled so the code can be used inside a
                                 // DataTable.Select filter literal. For example, the code O'X
