@@ -179,9 +179,11 @@ namespace ReaderCFDI.Loader
             }
             catch (Exception e)
             {
-                // Rollback clears the rows of the steps that finished. It runs before the rethrow,
-                // so the caller receives the error only after cleanup.
-                RemoveRowTablesBulk(gMaestraId, gComprobanteENCId, LevelOfDeletion);
+                // Rollback clears the rows of the steps that finished, the invoice's own gMaestra,
+                // header and detail rows included; at levels 10 and 11 those go in the recursive
+                // call, which first looks the gMaestra row up. It runs before the rethrow, so the
+                // caller receives the error only after cleanup.
+                RemoveRowTablesBulk(gMaestraId, gComprobanteENCId, LevelOfDeletion, LevelOfDeletion != 10 && LevelOfDeletion != 11);
                 throw new Exception("Load_gMaestra_33All: " + e.Message);
             }
         }
@@ -266,9 +268,9 @@ namespace ReaderCFDI.Loader
                     }
                 }
 
-                // Header and detail rows are removed only when remove is true. The loader's own
-                // rollback call leaves remove false, so these two blocks run only in the recursive
-                // calls made from levels 10 and 11.
+                // Header and detail rows are removed only when remove is true: in the loaders' own
+                // rollback calls at every level but 10 and 11, and in the recursive calls made from
+                // levels 10 and 11.
                 if (LevelOfRemove >= 3 && remove)
                 {
                     DataRow[] result = data.Tables["gComprobanteENC"].Select(string.Format("{0} = {1}", "NUM_DOC", IdComprobante));

@@ -805,7 +805,7 @@ namespace ReaderCFDI.Loader
             }
             catch (Exception ex)
             {
-                RemoveRowTablesBulk(_rowGMaestra, _rowGComprobanteEnc, _estapa);
+                RemoveRowTablesBulk(_rowGMaestra, _rowGComprobanteEnc, _estapa, _estapa != 10 && _estapa != 11);
                 throw new Exception("Load_gMaestra_32All: " + ex.Message);
             }
         }
