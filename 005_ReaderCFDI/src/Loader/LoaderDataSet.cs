@@ -177,6 +177,10 @@ namespace ReaderCFDI.Loader
             {
                 try
                 {
+                    // Each try starts clean, so a try that succeeds after a memory retry ends the
+                    // loop as a success instead of loading the file again.
+                    mostrarMensaje = true;
+                    msgErrorGeneral = string.Empty;
                     string XmlContentLight = string.Empty;
                     XmlContent = string.Empty;
                     if (!File.Exists(xmlPath))
