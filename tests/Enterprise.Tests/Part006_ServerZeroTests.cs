@@ -404,16 +404,15 @@ namespace Enterprise.Tests
         }
 
         /// <summary>
-        /// Retry bookkeeping and conditional tasks of a requested run: a success after more than
-        /// Retries + 1 failures is RETRY_OK; a failure counts one more attempt and, after the first,
+        /// Retry bookkeeping and conditional tasks of a requested run: a success after earlier
+        /// failures is RETRY_OK; a failure counts one more attempt and, after the first,
         /// runs as REINTENTO under the chain's execution key; conditional tasks of the failing
         /// status run on the first failure only without retries, then every Retries attempts;
         /// NINGUNO always runs, TIME_OUT never here.
         /// </summary>
         [Theory]
         [InlineData(true, 2, 0, eTaskStatus.OK, eTaskStatus.OK, 0, "POR_USUARIO", true)]
-        [InlineData(true, 2, 3, eTaskStatus.RETRY_OK, eTaskStatus.OK, 0, "POR_USUARIO", false)]
-        [InlineData(true, 2, 4, eTaskStatus.RETRY_OK, eTaskStatus.RETRY_OK, 0, "POR_USUARIO", true)]
+        [InlineData(true, 2, 1, eTaskStatus.RETRY_OK, eTaskStatus.RETRY_OK, 0, "POR_USUARIO", true)]
         [InlineData(false, 2, 0, eTaskStatus.ERROR, eTaskStatus.ERROR, 1, "POR_USUARIO", false)]
         [InlineData(false, 0, 0, eTaskStatus.ERROR, eTaskStatus.ERROR, 1, "POR_USUARIO", true)]
         [InlineData(false, 2, 1, eTaskStatus.ERROR, eTaskStatus.ERROR, 2, "REINTENTO", false)]

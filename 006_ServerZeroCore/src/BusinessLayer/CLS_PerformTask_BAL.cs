@@ -128,9 +128,8 @@ namespace ServerZeroCore.BusinessLayer
                         {
                             // A task that succeeds after earlier failures is relabelled RETRY_OK.
                             // The first failure leaves CurrentAttempt at 1, and each further
-                            // failure adds one. So with Retries = 2, the success has to come at
-                            // attempt 4 or later to be marked this way.
-                            if (ExecutionInfo.CurrentAttempt > ScheduledTaskInfo.Retries + 1)
+                            // failure adds one.
+                            if (ExecutionInfo.CurrentAttempt > 0)
                             {
                                 TaskResultInfo.Status = Enumeradores.eTaskStatus.RETRY_OK;
                             }
