@@ -1008,7 +1008,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer
                     foreach (var data in GeneralVisor.ingresos)
                     {
 
-                        if (data.setEjercicio.FindAll(x => x.ejercicio == this.Ejercicio.ToString()).Count() == 0 && this.Ejercicio > 0) break;
+                        if (data.setEjercicio.FindAll(x => x.ejercicio == this.Ejercicio.ToString()).Count() == 0 && this.Ejercicio > 0) continue;
 
                         EjerciciosToInsert = data.setEjercicio;
                         // With Ejercicio above 0, only that year is written. With 0, every year in
@@ -1208,10 +1208,12 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer
         {
             DownloadCerKey(FielConfig);
             Wait(1);
-            HideWebBrowser.Navigate(Links.LogOut);
-            // Pause after starting the logout navigation, before the step changes.
-            Wait(3);
+            // The step changes before the navigation, so a logout page that loads during the
+            // pause below already finds LogOut.
             CurrentStep = Steps.LogOut;
+            HideWebBrowser.Navigate(Links.LogOut);
+            // Pause after starting the logout navigation.
+            Wait(3);
         }
 
         #endregion
