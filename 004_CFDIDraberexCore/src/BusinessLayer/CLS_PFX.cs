@@ -63,8 +63,9 @@ namespace CFDI.Draberex.Core.BusinessLayer
                 {
                     throw new Exception("No fue posible generar el PFX. Favor de revisar sus archivos de fiel, y que la contraseña sea correcta.");
                 }
-                // Retries saving every 5 seconds with no limit, so a save that always fails blocks
-                // this thread forever.
+                // Retries saving every 5 seconds, up to 12 tries (one minute); the last failure
+                // is reported through the catch below.
+                int intentos = 0;
                 while(true)
                 {
                     try
@@ -74,6 +75,8 @@ namespace CFDI.Draberex.Core.BusinessLayer
                     }
                     catch (Exception)
                     {
+                        if (++intentos >= 12)
+                            throw;
                         Thread.Sleep(5000);
                     }
                 }
