@@ -111,7 +111,8 @@ namespace CFDI.Draberex.Core.BusinessLayer.Notifications
 
                     _cp_Info.NotificationSent = true; ;
                     // The control record is marked as sent once SendNotification returns, even if
-                    // individual notifications were skipped inside it.
+                    // individual notifications were skipped inside it; one that failed makes it
+                    // throw instead.
                     _cp_BAL.UpdateSend(_cp_Info.Id);
 
                 }
@@ -144,6 +145,8 @@ namespace CFDI.Draberex.Core.BusinessLayer.Notifications
                     return;
 
                 List<string> _baseEmails = new List<string>(emails);
+                // Errors of the notifications that could not be built or sent.
+                string _errores = string.Empty;
 
                 // The returned DataSet is expected to hold a "Notificaciones" table and a
                 // "Destinatarios" table. Recipients are matched to a notification through
@@ -415,14 +418,18 @@ namespace CFDI.Draberex.Core.BusinessLayer.Notifications
                                     break;
                             }
                         }
-                        catch (Exception)
+                        catch (Exception ex)
                         {
-                            // A failure while building or sending one notification is swallowed so
-                            // that the remaining notifications are still processed.
+                            // A failure while building or sending one notification is kept so
+                            // that the remaining notifications are still processed, and is
+                            // reported once they are.
+                            _errores += ex.Message + " ";
                             continue;
                         }
                     }
                 }
+                if (!string.IsNullOrEmpty(_errores))
+                    throw new Exception(_errores.Trim());
             }
             catch (Exception ex)
             {
