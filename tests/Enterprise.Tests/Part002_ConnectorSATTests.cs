@@ -45,8 +45,9 @@ namespace Enterprise.Tests
         [Fact]
         public void Part002_SoapTemplate_BuildsTheEnvelopeWithTheMethodAndItsParameters()
         {
-            var request = new SOAP("http://127.0.0.1/").GetRequestXml(SOAP.eSoapVersion.Soap11, "Autentica", new Dictionary<string, string> { { "rfc", Rfc } });
+            var request = new SOAP("http://127.0.0.1/").GetRequestXml(SOAP.eSoapVersion.Soap11, "Autentica", new Dictionary<string, string> { { "rfc", Rfc }, { "nombre", "Ruiz & Hijos" } });
             Assert.Equal(Rfc, request.Descendants(XName.Get("rfc", SOAP.DefaultNameSpace)).Single().Value);
+            Assert.Equal("Ruiz & Hijos", request.Descendants(XName.Get("nombre", SOAP.DefaultNameSpace)).Single().Value);
         }
 
         [Theory]

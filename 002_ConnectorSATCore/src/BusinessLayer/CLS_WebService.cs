@@ -480,10 +480,9 @@ namespace ConnectorSATCore.BusinessLayer
                             //Se agregan los parámetros del método
                             if (Encode)
                             {
-                                // UrlEncode percent-encodes rather than XML-escaping, and it
-                                // applies to names too. For example "a b&c" becomes "a+b%26c", and
-                                // the server receives that encoded text.
-                                Result += string.Format("<{0}>{1}</{0}>", WebUtility.UrlEncode(param.Key.Trim()), WebUtility.UrlEncode(param.Value.Trim()));
+                                // Names are cleaned with UrlEncode; values are XML-escaped, so
+                                // "a b&c" reaches the server as "a b&c".
+                                Result += string.Format("<{0}>{1}</{0}>", WebUtility.UrlEncode(param.Key.Trim()), System.Security.SecurityElement.Escape(param.Value.Trim()));
                             }
                             else
                             {
