@@ -355,7 +355,7 @@ namespace ReaderCFDI.Loader
                 // Rows already added for this invoice are removed before rethrowing, using the
                 // last Paso reached; IdMaestra or IdComprobante stay 0 when the failure came
                 // before they were assigned.
-                RemoveRowTablesBulk(IdMaestra, IdComprobante, Paso, Paso != 10 && Paso != 11);
+                RemoveRowTablesBulk(IdMaestra, IdComprobante, Paso, Paso < 10);
                 throw new Exception("Load_gMaestra_40All: " + e.Message);
             }
         }

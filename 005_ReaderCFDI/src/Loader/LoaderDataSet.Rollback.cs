@@ -179,11 +179,13 @@ namespace ReaderCFDI.Loader
             }
             catch (Exception e)
             {
-                // Rollback clears the rows of the steps that finished, the invoice's own gMaestra,
-                // header and detail rows included; at levels 10 and 11 those go in the recursive
-                // call, which first looks the gMaestra row up. It runs before the rethrow, so the
-                // caller receives the error only after cleanup.
-                RemoveRowTablesBulk(gMaestraId, gComprobanteENCId, LevelOfDeletion, LevelOfDeletion != 10 && LevelOfDeletion != 11);
+                // Rollback clears the rows of the steps that finished. Below level 10 the invoice's
+                // own gMaestra, header and detail rows go too; levels 10 and 11 remove them in their
+                // recursive call, which first looks the gMaestra row up. Above 11 they stay: the
+                // rows of levels 10 and 11 are not cleared there and would pass to the next
+                // invoice, which takes the same number. It runs before the rethrow, so the caller
+                // receives the error only after cleanup.
+                RemoveRowTablesBulk(gMaestraId, gComprobanteENCId, LevelOfDeletion, LevelOfDeletion < 10);
                 throw new Exception("Load_gMaestra_33All: " + e.Message);
             }
         }
@@ -269,8 +271,8 @@ namespace ReaderCFDI.Loader
                 }
 
                 // Header and detail rows are removed only when remove is true: in the loaders' own
-                // rollback calls at every level but 10 and 11, and in the recursive calls made from
-                // levels 10 and 11.
+                // rollback calls below level 10, and in the recursive calls made from levels 10
+                // and 11.
                 if (LevelOfRemove >= 3 && remove)
                 {
                     DataRow[] result = data.Tables["gComprobanteENC"].Select(string.Format("{0} = {1}", "NUM_DOC", IdComprobante));

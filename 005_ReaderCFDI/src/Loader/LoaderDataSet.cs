@@ -809,7 +809,7 @@ namespace ReaderCFDI.Loader
             }
             catch (Exception ex)
             {
-                RemoveRowTablesBulk(_rowGMaestra, _rowGComprobanteEnc, _estapa, _estapa != 10 && _estapa != 11);
+                RemoveRowTablesBulk(_rowGMaestra, _rowGComprobanteEnc, _estapa, _estapa < 10);
                 throw new Exception("Load_gMaestra_32All: " + ex.Message);
             }
         }
